@@ -1,0 +1,732 @@
+namespace HttpSpy.Forms
+{
+	using System;
+	using System.ComponentModel;
+	using System.Drawing;
+	using System.Text;
+	using System.Windows.Forms;
+
+	using HttpSpy.Proxy;
+	using HttpSpy.Utils;
+	using HttpSpy.Utils.Search;
+
+	public class FindDialog : Form
+	{
+		// This attribute contains a reference to the traffic viewer
+		protected TrafficViewer       m_TrafficViewer;
+
+		// This attribute contains a reference to the content viewer
+		protected ContentViewer       m_ContentViewer;
+
+		// This attribute contains a delegate for the content changed event
+		protected EventHandler        m_ContentChangedHandler;
+
+		// This attribute contains a reference to the message searcher object
+		protected MessageSearch       m_MessageSearch   = null;
+
+		// This attribute contains a reference to the asynchronous object
+		protected IAsyncResult        m_AsyncSearch     = null;
+
+		// This attribute contains a references to the last search result
+		protected SearchResult        m_SearchResult    = null;
+
+		// This attribute signals if a search is already in progress
+		protected bool                m_SearchInProgress;
+
+		public FindDialog(TrafficViewer trafficViewer, ContentViewer contentViewer)
+		{
+			m_TrafficViewer    = trafficViewer;
+			m_ContentViewer    = contentViewer;
+			m_SearchInProgress = false;
+
+			// The controls are created here, so this must run before LoadOptions and before
+			// anything below touches them.
+			InitializeComponent();
+
+			// Load user expressions and settings
+			LoadOptions();
+
+			// Create the delegate for the content changed event
+			m_ContentChangedHandler = new EventHandler(ContentChangedHandler);
+
+			// Attach ourself to the contents changed event of the content viewer
+			m_ContentViewer.ContentChanged += m_ContentChangedHandler;
+
+			// If we have selected region we load it else we load the latest or we leave it empty
+			if (m_ContentViewer.SelectionLength > 0)
+			{
+				m_ExpressionCombo.Text = m_ContentViewer.SelectedText;
+			}
+			else if (m_ExpressionCombo.Items.Count > 0)
+			{
+				// Index 0 is the most recently used expression, since new expressions are inserted
+				// at the front.
+				m_ExpressionCombo.Text = m_ExpressionCombo.Items[0].ToString();
+			}
+
+			// Put input focus on expression combo
+			m_ExpressionCombo.Focus();
+			// Selecting the preloaded text lets typing replace it.
+			m_ExpressionCombo.SelectAll();
+
+			// As the text boxes are not classical ones (they are two buffers text box we put all
+			// controls with flat style except on Windows XP that uses it wrongly)
+			if ((System.Environment.OSVersion.Version.Major  > 5) ||
+			    ((System.Environment.OSVersion.Version.Major > 4) &&
+			     (System.Environment.OSVersion.Version.Minor > 0)))
+			{
+				// This applies to OS versions 5.1 and later (5.1 and 6.0 both pass); 5.0 and
+				// earlier keep the designer styles.
+				m_FindNextButton.FlatStyle     = FlatStyle.System;
+				m_CloseButton.FlatStyle        = FlatStyle.System;
+				m_MatchWholeCheckbox.FlatStyle = FlatStyle.System;
+				m_MatchCaseCheckbox.FlatStyle  = FlatStyle.System;
+				m_RegExCheckbox.FlatStyle      = FlatStyle.System;
+				m_WrapSearchCheckbox.FlatStyle = FlatStyle.System;
+				m_UpRadio.FlatStyle            = FlatStyle.System;
+				m_DownRadio.FlatStyle          = FlatStyle.System;
+				m_AllRadio.FlatStyle           = FlatStyle.System;
+				m_ResponsesRadio.FlatStyle     = FlatStyle.System;
+				m_RequestsRadio.FlatStyle      = FlatStyle.System;
+				m_SelectedRadio.FlatStyle      = FlatStyle.System;
+			}
+		}
+
+		public bool SearchInProgress
+		{
+			get
+			{
+				return m_SearchInProgress;
+			}
+		}
+
+		/// <summary>
+		/// Clean up any resources being used.
+		/// </summary>
+		protected override void Dispose( bool disposing )
+		{
+			if (disposing && (components != null))
+			{
+				components.Dispose();
+			}
+
+			base.Dispose(disposing);
+		}
+
+		/// <summary>
+		/// Options are saved here, before the base class closes the form.
+		/// </summary>
+		protected override void OnClosing(CancelEventArgs e)
+		{
+			// Give back input focus to the message content viewer
+			m_ContentViewer.Focus();
+
+			// Detach ourself from the container contents changed event
+			m_ContentViewer.ContentChanged -= m_ContentChangedHandler;
+
+			// Restore to normal cursor
+			Owner.Cursor = Cursors.Default;
+
+			// Save user options
+			SaveOptions();
+
+			// Show again the selection in the text box
+			m_ContentViewer.HideSelection = false;
+
+			// Let the base class process the closing event
+			base.OnClosing(e);
+		}
+
+
+		protected override void OnActivated(EventArgs e)
+		{
+			// Show the selection of the underlying window
+			m_ContentViewer.HideSelection = false;
+		}
+
+
+		protected override void OnDeactivate(EventArgs e)
+		{ 
+			// Hide the selection of the underlying window
+			m_ContentViewer.HideSelection = true;
+		}
+
+
+		/// <summary>
+		/// Method generated by VSCSharp. Cannot be changed...
+		/// </summary>
+		private void InitializeComponent()
+		{ 
+			m_Label = new System.Windows.Forms.Label();
+			m_FindNextButton = new System.Windows.Forms.Button();
+			m_CloseButton = new System.Windows.Forms.Button();
+			m_MatchWholeCheckbox = new System.Windows.Forms.CheckBox();
+			m_MatchCaseCheckbox = new System.Windows.Forms.CheckBox();
+			m_GroupBox1 = new System.Windows.Forms.GroupBox();
+			m_WrapSearchCheckbox = new System.Windows.Forms.CheckBox();
+			m_RegExCheckbox = new System.Windows.Forms.CheckBox();
+			m_GroupBox2 = new System.Windows.Forms.GroupBox();
+			m_DownRadio = new System.Windows.Forms.RadioButton();
+			m_UpRadio = new System.Windows.Forms.RadioButton();
+			m_GroupBox3 = new System.Windows.Forms.GroupBox();
+			m_AllRadio = new System.Windows.Forms.RadioButton();
+			m_ResponsesRadio = new System.Windows.Forms.RadioButton();
+			m_RequestsRadio = new System.Windows.Forms.RadioButton();
+			m_SelectedRadio = new System.Windows.Forms.RadioButton();
+			m_ExpressionCombo = new System.Windows.Forms.ComboBox();
+			m_GroupBox1.SuspendLayout();
+			m_GroupBox2.SuspendLayout();
+			m_GroupBox3.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// m_Label
+			// 
+			this.m_Label.Location = new System.Drawing.Point(8, 10);
+			this.m_Label.Name = "m_Label";
+			this.m_Label.Size = new System.Drawing.Size(56, 16);
+			this.m_Label.TabIndex = 0;
+			this.m_Label.Text = "Find what:";
+			// 
+			// m_FindNextButton
+			// 
+			this.m_FindNextButton.Enabled = false;
+			this.m_FindNextButton.Location = new System.Drawing.Point(345, 10);
+			this.m_FindNextButton.Name = "m_FindNextButton";
+			this.m_FindNextButton.TabIndex = 5;
+			this.m_FindNextButton.Text = "Find Next";
+			this.m_FindNextButton.Click += new System.EventHandler(this.FindNextButton_Click);
+			// 
+			// m_CloseButton
+			// 
+			this.m_CloseButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.m_CloseButton.Location = new System.Drawing.Point(345, 40);
+			this.m_CloseButton.Name = "m_CloseButton";
+			this.m_CloseButton.TabIndex = 6;
+			this.m_CloseButton.Text = "Close";
+			this.m_CloseButton.Click += new System.EventHandler(this.CloseButton_Click);
+			// 
+			// m_MatchWholeCheckbox
+			// 
+			this.m_MatchWholeCheckbox.Location = new System.Drawing.Point(10, 20);
+			this.m_MatchWholeCheckbox.Name = "m_MatchWholeCheckbox";
+			this.m_MatchWholeCheckbox.Size = new System.Drawing.Size(120, 24);
+			this.m_MatchWholeCheckbox.TabIndex = 2;
+			this.m_MatchWholeCheckbox.Text = "Match whole word";
+			// 
+			// m_MatchCaseCheckbox
+			// 
+			this.m_MatchCaseCheckbox.Location = new System.Drawing.Point(10, 45);
+			this.m_MatchCaseCheckbox.Name = "m_MatchCaseCheckbox";
+			this.m_MatchCaseCheckbox.TabIndex = 3;
+			this.m_MatchCaseCheckbox.Text = "Match case";
+			// 
+			// m_GroupBox1
+			// 
+			this.m_GroupBox1.Controls.Add(this.m_WrapSearchCheckbox);
+			this.m_GroupBox1.Controls.Add(this.m_MatchCaseCheckbox);
+			this.m_GroupBox1.Controls.Add(this.m_MatchWholeCheckbox);
+			this.m_GroupBox1.Controls.Add(this.m_RegExCheckbox);
+			this.m_GroupBox1.Location = new System.Drawing.Point(5, 40);
+			this.m_GroupBox1.Name = "m_GroupBox1";
+			this.m_GroupBox1.Size = new System.Drawing.Size(155, 155);
+			this.m_GroupBox1.TabIndex = 2;
+			this.m_GroupBox1.TabStop = false;
+			this.m_GroupBox1.Text = "Conditions:";
+			// 
+			// m_WrapSearchCheckbox
+			// 
+			this.m_WrapSearchCheckbox.Checked = true;
+			this.m_WrapSearchCheckbox.CheckState = System.Windows.Forms.CheckState.Checked;
+			this.m_WrapSearchCheckbox.Location = new System.Drawing.Point(10, 95);
+			this.m_WrapSearchCheckbox.Name = "m_WrapSearchCheckbox";
+			this.m_WrapSearchCheckbox.TabIndex = 5;
+			this.m_WrapSearchCheckbox.Text = "Wrap searches";
+			// 
+			// m_RegExCheckbox
+			// 
+			this.m_RegExCheckbox.Location = new System.Drawing.Point(10, 70);
+			this.m_RegExCheckbox.Name = "m_RegExCheckbox";
+			this.m_RegExCheckbox.Size = new System.Drawing.Size(140, 24);
+			this.m_RegExCheckbox.TabIndex = 4;
+			this.m_RegExCheckbox.Text = "Regular expression";
+			this.m_RegExCheckbox.CheckedChanged += new System.EventHandler(this.RegExCheckbox_CheckedChanged);
+			// 
+			// m_GroupBox2
+			// 
+			this.m_GroupBox2.Controls.Add(this.m_DownRadio);
+			this.m_GroupBox2.Controls.Add(this.m_UpRadio);
+			this.m_GroupBox2.Location = new System.Drawing.Point(175, 150);
+			this.m_GroupBox2.Name = "m_GroupBox2";
+			this.m_GroupBox2.Size = new System.Drawing.Size(155, 45);
+			this.m_GroupBox2.TabIndex = 4;
+			this.m_GroupBox2.TabStop = false;
+			this.m_GroupBox2.Text = "Direction:";
+			// 
+			// m_DownRadio
+			// 
+			this.m_DownRadio.Checked = true;
+			this.m_DownRadio.Location = new System.Drawing.Point(65, 15);
+			this.m_DownRadio.Name = "m_DownRadio";
+			this.m_DownRadio.Size = new System.Drawing.Size(55, 24);
+			this.m_DownRadio.TabIndex = 1;
+			this.m_DownRadio.TabStop = true;
+			this.m_DownRadio.Text = "Down";
+			// 
+			// m_UpRadio
+			// 
+			this.m_UpRadio.Location = new System.Drawing.Point(10, 15);
+			this.m_UpRadio.Name = "m_UpRadio";
+			this.m_UpRadio.Size = new System.Drawing.Size(50, 24);
+			this.m_UpRadio.TabIndex = 0;
+			this.m_UpRadio.Text = "Up";
+			// 
+			// m_GroupBox3
+			// 
+			this.m_GroupBox3.Controls.Add(this.m_AllRadio);
+			this.m_GroupBox3.Controls.Add(this.m_ResponsesRadio);
+			this.m_GroupBox3.Controls.Add(this.m_RequestsRadio);
+			this.m_GroupBox3.Controls.Add(this.m_SelectedRadio);
+			this.m_GroupBox3.Location = new System.Drawing.Point(175, 40);
+			this.m_GroupBox3.Name = "m_GroupBox3";
+			this.m_GroupBox3.Size = new System.Drawing.Size(155, 105);
+			this.m_GroupBox3.TabIndex = 3;
+			this.m_GroupBox3.TabStop = false;
+			this.m_GroupBox3.Text = "Search What:";
+			// 
+			// m_AllRadio
+			// 
+			this.m_AllRadio.Checked = true;
+			this.m_AllRadio.Location = new System.Drawing.Point(10, 75);
+			this.m_AllRadio.Name = "m_AllRadio";
+			this.m_AllRadio.TabIndex = 3;
+			this.m_AllRadio.TabStop = true;
+			this.m_AllRadio.Text = "All Messages";
+			// 
+			// m_ResponsesRadio
+			// 
+			this.m_ResponsesRadio.Location = new System.Drawing.Point(10, 55);
+			this.m_ResponsesRadio.Name = "m_ResponsesRadio";
+			this.m_ResponsesRadio.TabIndex = 2;
+			this.m_ResponsesRadio.Text = "All Responses";
+			// 
+			// m_RequestsRadio
+			// 
+			this.m_RequestsRadio.Location = new System.Drawing.Point(10, 35);
+			this.m_RequestsRadio.Name = "m_RequestsRadio";
+			this.m_RequestsRadio.TabIndex = 1;
+			this.m_RequestsRadio.Text = "All Requests";
+			// 
+			// m_SelectedRadio
+			// 
+			this.m_SelectedRadio.Location = new System.Drawing.Point(10, 15);
+			this.m_SelectedRadio.Name = "m_SelectedRadio";
+			this.m_SelectedRadio.Size = new System.Drawing.Size(120, 24);
+			this.m_SelectedRadio.TabIndex = 0;
+			this.m_SelectedRadio.Text = "Selected Message";
+			// 
+			// m_ExpressionCombo
+			// 
+			this.m_ExpressionCombo.ItemHeight = 13;
+			this.m_ExpressionCombo.Location = new System.Drawing.Point(72, 8);
+			this.m_ExpressionCombo.Name = "m_ExpressionCombo";
+			this.m_ExpressionCombo.Size = new System.Drawing.Size(258, 21);
+			this.m_ExpressionCombo.TabIndex = 1;
+			this.m_ExpressionCombo.TextChanged += new System.EventHandler(this.ExpressionCombo_TextChanged);
+			// 
+			// FindDialog
+			// 
+			this.AcceptButton = this.m_FindNextButton;
+			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+			this.CancelButton = this.m_CloseButton;
+			this.ClientSize = new System.Drawing.Size(429, 201);
+			this.Controls.Add(this.m_GroupBox3);
+			this.Controls.Add(this.m_GroupBox2);
+			this.Controls.Add(this.m_GroupBox1);
+			this.Controls.Add(this.m_CloseButton);
+			this.Controls.Add(this.m_FindNextButton);
+			this.Controls.Add(this.m_Label);
+			this.Controls.Add(this.m_ExpressionCombo);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "FindDialog";
+			this.ShowInTaskbar = false;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			this.Text = "Find";
+			m_GroupBox1.ResumeLayout(false);
+			m_GroupBox2.ResumeLayout(false);
+			m_GroupBox3.ResumeLayout(false);
+			this.ResumeLayout(false);
+
+		}
+
+		protected void FindNextButton_Click(object sender, System.EventArgs e)
+		{
+			// Set the flag to signal a search is in progress
+			SetSearchInProgress(true);
+
+			// Set up the message searcher
+			if (m_RegExCheckbox.Checked)
+			{
+				// The regex searcher is given no whole-word option. The whole-word checkbox is
+				// disabled while regex mode is on.
+				m_MessageSearch = new RegexSearch(m_ExpressionCombo.Text,
+				                                  m_MatchCaseCheckbox.Checked);
+			}
+			else
+			{
+				m_MessageSearch = new TextSearch(m_ExpressionCombo.Text,
+				                                 m_MatchCaseCheckbox.Checked,
+				                                 m_MatchWholeCheckbox.Checked);
+			}
+
+			// Message index and character position the search starts from
+			int selectedIndex = 0;
+			// This is an offset into the message text with the viewer's leading indentation
+			// removed. The indentation is where the message's TopLine is found in the viewer.
+			int selectStart   = 0;
+
+			// Check if a message is selected
+			if (m_TrafficViewer.SelectedIndex >= 0)
+			{
+				// Get the selected message index if all searching is selected then we start
+				// searching from the first message
+				if (!m_SelectedRadio.Checked)
+				{
+					// In "Selected Message" mode the index stays 0, because the searched array
+					// then holds only the selected message. With no selection, searching starts at
+					// the first message.
+					selectedIndex = m_TrafficViewer.SelectedIndex;
+				}
+			}
+
+			// Get the current indentation to remove for the current viewer selection
+			int currentIndentation = 0;
+
+			// Check if a message is displayed
+			if (m_ContentViewer.Message != null)
+			{
+				// Check if there is something in the current message to search
+				if (m_ContentViewer.SelectionStart < m_ContentViewer.TextLength)
+				{
+					// Get the current message indentation
+					currentIndentation = m_ContentViewer.Find(m_ContentViewer.Message.TopLine,
+					                                          RichTextBoxFinds.NoHighlight | RichTextBoxFinds.MatchCase);
+					// Get the character index not counting the indentation
+					selectStart = m_ContentViewer.SelectionStart - currentIndentation;
+
+					// If we have a multiple characters selection we put ourself in front of it
+					if (m_ContentViewer.SelectionLength > 0)
+					{
+						// The search starts one character past the current selection so the match
+						// already highlighted is not found again. With the selection at 120 and
+						// indentation 20, the search starts at 101.
+						selectStart++;
+					}
+				}
+			}
+
+			// Get what messages we have to search
+			HttpMessage[] messages = null;
+
+			// Check if we have to only search the selected message
+			if (m_SelectedRadio.Checked && (m_TrafficViewer.SelectedMessage != null))
+			{
+				// Only search the selected message
+				messages = new HttpMessage[]{ m_TrafficViewer.SelectedMessage };
+			}
+			else
+			{
+				messages = (HttpMessage[])m_TrafficViewer.Messages.ToArray();
+			}
+
+			// Check if we are only searching requests
+			if (m_RequestsRadio.Checked)
+			{
+				// Only search requests
+				m_MessageSearch.Filter = MessageSearch.SearchFilter.REQUESTS;
+			}
+			else if (m_ResponsesRadio.Checked)
+			{
+				// Only search responses
+				m_MessageSearch.Filter = MessageSearch.SearchFilter.RESPONSES;
+			}
+			else
+			{
+				// Search both requests and responses
+				m_MessageSearch.Filter = MessageSearch.SearchFilter.ALL;
+			}
+
+			// Set the searching options
+			m_MessageSearch.WrapSearch      = m_WrapSearchCheckbox.Checked;
+			m_MessageSearch.SearchDirection =
+				(m_UpRadio.Checked ? MessageSearch.Direction.UP : MessageSearch.Direction.DOWN);
+			// These match how the viewer renders the message, so the offsets the search returns
+			// line up with the displayed text.
+			m_MessageSearch.ShowAsHex       = m_ContentViewer.ShowAsHex;
+			m_MessageSearch.ShowChunked     = m_ContentViewer.ShowChunked;
+
+			// Start searching
+			m_AsyncSearch = m_MessageSearch.BeginSearch(
+				messages, selectedIndex, selectStart, new AsyncCallback(OnSearchResult), null);
+
+			// Save only new expressions
+			if (m_ExpressionCombo.Items.Count == 0 ||
+			    !m_ExpressionCombo.Text.Equals(m_ExpressionCombo.Items[0]))
+			{
+				// Check if we already have nine expressions in the list we remove the oldest
+				while (m_ExpressionCombo.Items.Count > 8)
+				{
+					// Trimming to eight before the insert below caps the list at nine entries.
+					// With nine saved, one is dropped and the new one makes nine again.
+					m_ExpressionCombo.Items.RemoveAt(m_ExpressionCombo.Items.Count - 1);
+				}
+
+				// Save the expression to the latest used expression to the front of the list
+				m_ExpressionCombo.Items.Insert(0, m_ExpressionCombo.Text);
+			}
+		}
+
+		/// <summary>
+		/// This adds the indentation back to the offset the search returned. With indentation 20
+		/// and CharIndex 101, the selection starts at 121. The stored result is cleared even if it
+		/// was not applied, so a later content change never reuses it.
+		/// </summary>
+		protected void ContentChangedHandler(object sender, EventArgs e)
+		{
+			// Once the content has been changed the search has stopped so we allow searching again
+			SetSearchInProgress(false);
+
+			// Check if a search has been done and the message displayed has been changed
+			// because of it
+			if (m_SearchResult != null && (m_SearchResult.Message == m_ContentViewer.Message))
+			{
+				// Search in the message for the expression
+				int currentIndentation = m_ContentViewer.Find(m_SearchResult.Message.TopLine,
+				                                              RichTextBoxFinds.NoHighlight | RichTextBoxFinds.MatchCase);
+
+				// If we found the indentation we can select the found expression
+				if (currentIndentation != -1)
+				{
+					// Select the found text with the indentation removed
+					m_ContentViewer.Select(m_SearchResult.CharIndex + currentIndentation,
+					                       m_SearchResult.CharLength);
+				}
+			}
+
+			// We found and selected the expression so remove it
+			m_SearchResult = null;
+		}
+
+		/// <summary>
+		/// This runs on the search's worker thread. EndSearch is called here and the result is
+		/// passed to the UI thread. Invoke blocks this thread until the UI-side handler returns.
+		/// </summary>
+		protected void OnSearchResult(IAsyncResult asyncResult)
+		{
+			// We have to re-invoke ourself in the window procedure thread we are in an
+			// alien thread we cannot do anything here
+			Invoke(new SearchResultDelegate(OnSearchResult), new object[]{ m_MessageSearch.EndSearch(asyncResult) });
+		}
+
+		/// <summary>
+		/// The message may have left the viewer's list while the search ran. Such a result is
+		/// reported as not found.
+		/// </summary>
+		protected void OnSearchResult(SearchResult result)
+		{
+			// Check if the search succeeded
+			if (result.Success && (m_TrafficViewer.Messages.IndexOf(result.Message) != -1))
+			{
+				// Save the result for later (after the message redisplay if not selected)
+				m_SearchResult = result;
+
+				// If the message is already selected then the event to select it will not
+				// be sent to the viewer so we have to check if it is already selected and
+				// redisplay it ourself
+				if (m_TrafficViewer.SelectedMessage == result.Message)
+				{
+					// Selecting the message that is already selected raises no content change, so
+					// the handler is called directly to place the selection.
+					ContentChangedHandler(this, EventArgs.Empty);
+				}
+				else
+				{
+					// Select the message in the message tab that will trigger the message
+					// redisplay and selection
+					m_TrafficViewer.SelectedMessage = result.Message;
+				}
+			}
+			else
+			{
+				// Set the flag to signal we don't search anymore
+				SetSearchInProgress(false);
+
+				// Prepare the error message
+				StringBuilder message = new StringBuilder();
+
+				message.Append("Cannot find the ");
+				message.Append(m_RegExCheckbox.Checked ? "regular" : "literal");
+				message.Append(" expression:\n'");
+				message.Append(m_ExpressionCombo.Text);
+				message.Append("'");
+
+				// Expression not found show a dialog box
+				MessageBox.Show(this, message.ToString(), "Find", MessageBoxButtons.OK, MessageBoxIcon.Information);
+			}
+		}
+
+		protected void CloseButton_Click(object sender, System.EventArgs e)
+		{
+			Close();
+		}
+
+
+		protected void ExpressionCombo_TextChanged(object sender, System.EventArgs e)
+		{
+			// Find Next is enabled only while there is text to search for.
+			m_FindNextButton.Enabled = (m_ExpressionCombo.Text.Length > 0);
+		}
+
+
+		private void RegExCheckbox_CheckedChanged(object sender, System.EventArgs e)
+		{
+			m_MatchCaseCheckbox.Enabled  = !m_RegExCheckbox.Checked;
+			m_MatchWholeCheckbox.Enabled = !m_RegExCheckbox.Checked;
+		}
+
+		/**
+		 * Load options at startup
+		 */
+		protected void LoadOptions()
+		{
+			using (Options options = new Options())
+			{
+				WinUser.WINDOWPLACEMENT wp = options.LoadObject("FindDialog.WindowPlacement") as WinUser.WINDOWPLACEMENT;
+
+				// Verify if we have a window placement
+				if (wp != null)
+				{
+					// Set the window placement from the Registry
+					StartPosition = FormStartPosition.Manual;
+					// Reading Handle creates the window early so the placement can be applied.
+					// Manual start position stops CenterParent from overriding the restored
+					// placement.
+					WinUser.SetWindowPlacement(Handle, wp);
+				}
+
+				// Get the saved search expressions
+				string[] expressions = null;
+
+				options.Load("FindDialog.SearchExpressions", ref expressions);
+
+				// If we have saved expression we load the combo box
+				if (expressions != null)
+				{
+					m_ExpressionCombo.Items.AddRange(expressions);
+				}
+
+				m_MatchWholeCheckbox.Checked = options.Load("FindDialog.MatchWhole", m_MatchWholeCheckbox.Checked);
+				m_MatchCaseCheckbox.Checked  = options.Load("FindDialog.MatchCase", m_MatchCaseCheckbox.Checked);
+				m_RegExCheckbox.Checked      = options.Load("FindDialog.RegEx", m_RegExCheckbox.Checked);
+				m_WrapSearchCheckbox.Checked = options.Load("FindDialog.WrapSearchCheckbox", m_WrapSearchCheckbox.Checked);
+
+				// Checking one radio button unchecks the others in its group. If stored values
+				// disagree, the last one loaded as true wins.
+				m_UpRadio.Checked   = options.Load("FindDialog.SearchUp", m_UpRadio.Checked);
+				m_DownRadio.Checked = options.Load("FindDialog.SearchDown", m_DownRadio.Checked);
+
+				m_AllRadio.Checked       = options.Load("FindDialog.SearchAll", m_AllRadio.Checked);
+				m_ResponsesRadio.Checked = options.Load("FindDialog.SearchResponses", m_ResponsesRadio.Checked);
+				m_RequestsRadio.Checked  = options.Load("FindDialog.SearchRequests", m_RequestsRadio.Checked);
+				m_SelectedRadio.Checked  = options.Load("FindDialog.SearchSelected", m_SelectedRadio.Checked);
+			}
+		}
+
+		/**
+		 * Save options when the dialog closes
+		 */
+		protected void SaveOptions()
+		{
+			using (Options options = new Options())
+			{
+				WinUser.WINDOWPLACEMENT wp = new WinUser.WINDOWPLACEMENT();
+
+				// This fills the placement object passed in. It runs from OnClosing while the
+				// window handle still exists.
+				WinUser.GetWindowPlacement(Handle, wp);
+
+				options.SaveObject("FindDialog.WindowPlacement", wp);
+
+				// CopyTo into a string array works because the items are only ever added as
+				// strings, from the saved list or from the typed text.
+				string[] expressions = new string[m_ExpressionCombo.Items.Count];
+
+				m_ExpressionCombo.Items.CopyTo(expressions, 0);
+
+				options.Save("FindDialog.SearchExpressions", expressions);
+
+				options.Save("FindDialog.MatchWhole", m_MatchWholeCheckbox.Checked);
+				options.Save("FindDialog.MatchCase", m_MatchCaseCheckbox.Checked);
+				options.Save("FindDialog.RegEx", m_RegExCheckbox.Checked);
+				options.Save("FindDialog.WrapSearchCheckbox", m_WrapSearchCheckbox.Checked);
+
+				options.Save("FindDialog.SearchUp", m_UpRadio.Checked);
+				options.Save("FindDialog.SearchDown", m_DownRadio.Checked);
+
+				options.Save("FindDialog.SearchAll", m_AllRadio.Checked);
+				options.Save("FindDialog.SearchResponses", m_ResponsesRadio.Checked);
+				options.Save("FindDialog.SearchRequests", m_RequestsRadio.Checked);
+				options.Save("FindDialog.SearchSelected", m_SelectedRadio.Checked);
+			}
+		}
+
+		protected void SetSearchInProgress(bool inProgress)
+		{
+			// Set the flag
+			m_SearchInProgress = inProgress;
+
+			// Modify the cancel button text
+			if (inProgress)
+			{
+				// Change mouse cursor for the two windows
+				Cursor      = Cursors.WaitCursor;
+				// Owner is used here and when closing, so the dialog must be shown with an owner.
+				Owner.Cursor = Cursors.WaitCursor;
+
+				m_CloseButton.Text   = "Cancel";
+				m_CloseButton.Cursor = Cursors.Default; // Avoid having the close button wait cursor
+			}
+			else
+			{
+				m_CloseButton.Text = "Close";
+				Cursor             = Cursors.Default;
+				Owner.Cursor       = Cursors.Default;
+			}
+
+			// Disable or enable the search button accordingly
+			m_FindNextButton.Enabled = !inProgress;
+		}
+
+		// Declare the controls
+		protected System.Windows.Forms.Label m_Label;
+		protected System.Windows.Forms.Button m_FindNextButton;
+		protected System.Windows.Forms.Button m_CloseButton;
+		protected System.Windows.Forms.CheckBox m_MatchWholeCheckbox;
+		protected System.Windows.Forms.CheckBox m_MatchCaseCheckbox;
+		protected System.Windows.Forms.GroupBox m_GroupBox1;
+		protected System.Windows.Forms.GroupBox m_GroupBox2;
+		protected System.Windows.Forms.GroupBox m_GroupBox3;
+		protected System.Windows.Forms.CheckBox m_WrapSearchCheckbox;
+		protected System.Windows.Forms.CheckBox m_RegExCheckbox;
+		protected System.Windows.Forms.RadioButton m_UpRadio;
+		protected System.Windows.Forms.RadioButton m_DownRadio;
+		protected System.Windows.Forms.ComboBox m_ExpressionCombo;
+		protected System.Windows.Forms.RadioButton m_AllRadio;
+		protected System.Windows.Forms.RadioButton m_ResponsesRadio;
+		protected System.Windows.Forms.RadioButton m_RequestsRadio;
+		protected System.Windows.Forms.RadioButton m_SelectedRadio;
+
+		private System.ComponentModel.Container components = null;
+	}
+}
