@@ -13,6 +13,7 @@ namespace Daldevel.TcpSpy.Business
     /// One captured connection, built from its RequestConnectionView entries. Received and Sent
     /// hold the bodies left after the HTTP headers are split off.
     /// </summary>
+    [XmlInclude(typeof(MarkerConnectionView))]
     public class ConnectionView : INotifyPropertyChanged
     {
         private bool fAnalysed;
@@ -64,7 +65,7 @@ namespace Daldevel.TcpSpy.Business
         {
             List<byte[]> lArray = ReceivedData;
             fReceivedHttpHeader.Value = HttpHeader.ExtractHeader(lArray);
-            var lBytes = BusinessHelper.GetData(lArray);
+            var lBytes = BusinessHelper.GetData(lArray, 0, 0);
             if (string.IsNullOrEmpty(fReceivedHttpHeader.Value))
             {
                 fReceived = lBytes;
@@ -82,7 +83,7 @@ namespace Daldevel.TcpSpy.Business
             List<byte[]> lArray = SentData;
             fSentHttpHeader.Value = HttpHeader.ExtractHeader(lArray);
 
-            var lBytes = BusinessHelper.GetData(lArray);
+            var lBytes = BusinessHelper.GetData(lArray, 0, 0);
             if (string.IsNullOrEmpty(fSentHttpHeader.Value))
             {
                 fSent = lBytes;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Daldevel.TcpSpy.Helpers;
 using System.ComponentModel;
-using Daldevel.TcpSpy.Manager.Core;
+using static Daldevel.TcpSpy.Manager.Core;
 
 namespace Daldevel.TcpSpy.Business
 {

@@ -154,7 +154,7 @@ namespace Daldevel.TcpSpy.Business
             {
                 // Consumer builds always report AllConnection whatever was stored; the setter
                 // still keeps the stored value, so it is written back unchanged.
-                if (Daldevel.TcpSpy.Manager.Core.Version == LorvetecVersion.ConsumerRelease)
+                if (Daldevel.TcpSpy.Manager.Core.Version == VersionType.Free)
                     return InspectorConnection.AllConnection;
                 else
                     return fInspectorConnectionView; 

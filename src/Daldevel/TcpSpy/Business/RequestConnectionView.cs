@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Daldevel.Private.Http;
-using Daldevel.Private.Http.Http;
 
 namespace Daldevel.TcpSpy.Business
 {

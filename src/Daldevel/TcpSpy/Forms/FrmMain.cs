@@ -1086,7 +1086,7 @@ namespace Daldevel.TcpSpy.Forms
 		{
 			get
 			{
-				if (tcInspectorSessions.TabIndex < 0)
+				if (tcInspectorSessions.SelectedIndex < 0)
 				{
 					return null;
 				}

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using Options = Daldevel.TcpSpy.Manager.Core.Options;
+using static Daldevel.TcpSpy.Manager.Core;
 using Daldevel.TcpSpy.Helpers;
 
 namespace Daldevel.TcpSpy.Forms
@@ -434,7 +434,7 @@ namespace Daldevel.TcpSpy.Forms
             this.cbEncoding.FormattingEnabled = true;
             this.cbEncoding.Items.AddRange(new object[] {
             "Default",
-            "ACSCII",
+            "ASCII",
             "BigEndianUnicode",
             "Unicode",
             "UTF8",

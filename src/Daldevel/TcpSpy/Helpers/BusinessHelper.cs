@@ -9,7 +9,7 @@ using System.IO.Compression;
 using System.Collections.Generic;
 
 using Daldevel.TcpSpy.Manager;
-using Daldevel.TcpSpy.Manager.Core;
+using static Daldevel.TcpSpy.Manager.Core;
 
 namespace Daldevel.TcpSpy.Helpers
 {
@@ -255,7 +255,7 @@ namespace Daldevel.TcpSpy.Helpers
 		/// With buffers of 3, 4 and 5 bytes and aSize 5, the first two are joined (7 bytes) and 5
 		/// are returned.
 		/// </summary>
-		public static byte[] GetDataSize(List<byte[]> aDataList, int aStart, int aSize)
+		public static byte[] GetDataSize(this List<byte[]> aDataList, int aStart, int aSize)
 		{
 			if (aStart < 0) aStart = 0;
 
@@ -622,7 +622,7 @@ namespace Daldevel.TcpSpy.Helpers
 		/// Splits "Content-Type: text/xml; charset=utf-8" into "text/xml" and charset "utf-8"; the
 		/// charset is everything after "charset=".
 		/// </summary>
-		public static string ExtractWebContentType(string aLine, out string aCharSet)
+		public static string ExtractWebContentType(this string aLine, out string aCharSet)
 		{
 			aCharSet = "";
 
@@ -657,7 +657,7 @@ namespace Daldevel.TcpSpy.Helpers
 			return "";
 		}
 
-		public static string ExtractSoapAction(string aLine)
+		public static string ExtractSoapAction(this string aLine)
 		{
 			if (!aLine.StartsWith("SOAPAction:", StringComparison.InvariantCultureIgnoreCase))
 			{
@@ -678,10 +678,6 @@ namespace Daldevel.TcpSpy.Helpers
 				catch
 				{
 				}
-			}
-			else
-			{
-				lSoapActionValue = "";
 			}
 
 			return lSoapActionValue;

@@ -1,6 +1,5 @@
 using Daldevel.Private.Business.Options;
 using Daldevel.TcpSpy.Controls;
-using Daldevel.TcpSpy.DL;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;

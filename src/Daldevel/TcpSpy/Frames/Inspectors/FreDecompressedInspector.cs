@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 using Daldevel.TcpSpy.Business;
 using Daldevel.TcpSpy.Helpers;
-using Daldevel.TcpSpy.Manager.Core;
+using static Daldevel.TcpSpy.Manager.Core;
 
 namespace Daldevel.TcpSpy.Frames.Inspectors
 {
