@@ -6,9 +6,11 @@ using System.ComponentModel;
 namespace Daldevel.Private.Business
 {
     /// <summary>
-    /// A BindingList that a bound grid can sort by any property of T.
+    /// A BindingList that a bound grid can sort by any property of T. Its items are bound through
+    /// the properties of T, whatever their own type, so that a derived item added to a bound list
+    /// shows in the right columns.
     /// </summary>
-    public class SortableBindingList<T> : BindingList<T>
+    public class SortableBindingList<T> : BindingList<T>, ITypedList
     {
         private bool fIsSorted;
         private PropertyDescriptor fSortProperty;
@@ -62,6 +64,16 @@ namespace Daldevel.Private.Business
             fSortDirection = aDirection;
             fIsSorted = true;
             OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
+        }
+
+        public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] aListAccessors)
+        {
+            return TypeDescriptor.GetProperties(typeof(T));
+        }
+
+        public string GetListName(PropertyDescriptor[] aListAccessors)
+        {
+            return typeof(T).Name;
         }
 
         protected override void RemoveSortCore()

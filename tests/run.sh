@@ -1,0 +1,19 @@
+#!/bin/bash
+# Builds the program, the library and the tests, then runs every test under Xvfb. Ends with
+# "N passed, N failed" from the runner's own counts.
+set -e
+cd "$(dirname "$0")/.."
+dotnet build src/Daldevel/TcpSpy.csproj -nologo -v q
+dotnet build tests/TcpSpy.Tests/TcpSpy.Tests.csproj -nologo -v q
+runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
+set +e
+xvfb-run -a mono "$runner" tests/TcpSpy.Tests/bin/Debug/net48/TcpSpy.Tests.dll -noappdomain -parallel none | tee /tmp/tcpspy-tests.log
+status=${PIPESTATUS[0]}
+summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" /tmp/tcpspy-tests.log | tail -1)
+total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
+failed=$(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
+errors=$(echo "$summary" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
+skipped=$(echo "$summary" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
+[ -n "$summary" ] || { echo "0 passed, 1 failed"; exit 1; }
+echo "$((total - failed - skipped)) passed, $((failed + errors)) failed"
+exit $status
