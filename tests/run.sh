@@ -4,6 +4,7 @@
 set -e
 cd "$(dirname "$0")/.."
 dotnet build src/Daldevel/TcpSpy.csproj -nologo -v q
+dotnet build examples/HttpSpyExample/HttpSpyExample.csproj -nologo -v q
 dotnet build tests/TcpSpy.Tests/TcpSpy.Tests.csproj -nologo -v q
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
 set +e

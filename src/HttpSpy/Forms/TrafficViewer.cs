@@ -58,15 +58,23 @@ namespace HttpSpy.Forms
 			{
 				m_MaxMessages = value;
 				// Lowering the limit drops the oldest messages and their styles first.
+				int removed = 0;
 				while (m_Messages.Count > m_MaxMessages)
 				{
 					m_Messages.RemoveAt(0);
 					if (m_StyleAndColors.Count > 0)
 						m_StyleAndColors.RemoveAt(0);
+					removed++;
 				}
-				// Keeps the selection inside the shortened list.
-				if (SelectedIndex >= m_Messages.Count)
-					SelectedIndex = m_Messages.Count - 1;
+				if (removed == 0)
+					return;
+				VScrollBar.Maximum = Math.Max(0, m_Messages.Count - 1);
+				// The selection follows its message, and is cleared when its message was dropped.
+				int selected = m_SelectedIndex - removed;
+				m_SelectedIndex = -1;
+				m_SelectedIndexSiblings.Clear();
+				SelectedIndex = Math.Max(-1, selected);
+				Invalidate();
 			}
 		}
 		// Selected Message

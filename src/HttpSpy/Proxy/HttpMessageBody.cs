@@ -168,12 +168,9 @@ namespace HttpSpy.Proxy
           length -= count;
         }
 
-        chunk = reader.ReadLine();
-        if (chunk == null)
+        // The CRLF that ends the chunk is framing, not data.
+        if (reader.ReadLine() == null)
           throw new EndOfStreamException("unexpected end-of-stream while reading chunked body");
-
-        // the terminating "CRLF" should be followed by another "CRLF"
-        writer.WriteLine(chunk);
       }
 
       writer.Flush();
