@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -59,6 +60,37 @@ namespace TcpSpy.Tests
             private readonly Action fAction;
             public Unwire(Action aAction) { fAction = aAction; }
             public void Dispose() { fAction(); }
+        }
+
+        public static T Find<T>(System.Windows.Forms.Control aParent, string aName) where T : System.Windows.Forms.Control
+        {
+            return (T)aParent.Controls.Find(aName, true)[0];
+        }
+
+        /// <summary>
+        /// Runs the action, closing each message box it shows; returns their captions.
+        /// </summary>
+        public static List<string> CloseMessageBoxes(Action aAction)
+        {
+            List<string> lTexts = new List<string>();
+            using (System.Windows.Forms.Timer lTimer = new System.Windows.Forms.Timer())
+            {
+                lTimer.Interval = 100;
+                lTimer.Tick += delegate
+                {
+                    foreach (System.Windows.Forms.Form lForm in new List<System.Windows.Forms.Form>(System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()))
+                    {
+                        if (lForm.GetType().Name.Contains("MessageBox"))
+                        {
+                            lTexts.Add(lForm.Text);
+                            lForm.Close();
+                        }
+                    }
+                };
+                lTimer.Start();
+                aAction();
+            }
+            return lTexts;
         }
 
         public static int FreePort()

@@ -45,10 +45,12 @@ namespace Daldevel.TcpSpy.Forms
 			ClientSize = new Size(440, 580);
 
 			rbWebSite = new RadioButton();
+			rbWebSite.Name = "rbWebSite";
 			rbWebSite.Text = "Web site: local HTTP proxy";
 			rbWebSite.Location = new Point(12, 10);
 			rbWebSite.AutoSize = true;
 			rbNative = new RadioButton();
+			rbNative.Name = "rbNative";
 			rbNative.Text = "Native: relay a TCP port";
 			rbNative.Location = new Point(220, 10);
 			rbNative.AutoSize = true;
@@ -57,13 +59,13 @@ namespace Daldevel.TcpSpy.Forms
 			Controls.Add(rbNative);
 
 			gbNative = AddGroup("Native", 36, 80);
-			txtSourceIP = AddTextBox(gbNative, "Source IP:", 20, 0);
-			txtSourcePort = AddTextBox(gbNative, "Port:", 20, 1);
-			txtDestinationIP = AddTextBox(gbNative, "Destination IP:", 48, 0);
-			txtDestinationPort = AddTextBox(gbNative, "Port:", 48, 1);
+			txtSourceIP = AddTextBox(gbNative, "txtSourceIP", "Source IP:", 20, 0);
+			txtSourcePort = AddTextBox(gbNative, "txtSourcePort", "Port:", 20, 1);
+			txtDestinationIP = AddTextBox(gbNative, "txtDestinationIP", "Destination IP:", 48, 0);
+			txtDestinationPort = AddTextBox(gbNative, "txtDestinationPort", "Port:", 48, 1);
 
 			gbWebSite = AddGroup("Web site", 122, 250);
-			txtWebListenPort = AddTextBox(gbWebSite, "Listen port:", 20, 0);
+			txtWebListenPort = AddTextBox(gbWebSite, "txtWebListenPort", "Listen port:", 20, 0);
 			cbWebProfileType = AddComboBox(gbWebSite, "Show:", 48, "All web sites", "All but the excluded web sites", "Only the included web sites");
 			fTop = 76;
 			txtIncludedWebSites = AddSiteList(gbWebSite, "Included web sites (one a line):");
@@ -77,7 +79,7 @@ namespace Daldevel.TcpSpy.Forms
 			GroupBox gbData = AddGroup("Data", 378, 150);
 			cbKeepData = AddComboBox(gbData, "Keep data:", 20, "None", "Request header only", "All");
 			cbLogType = AddComboBox(gbData, "Log to:", 48, "Memory", "File", "Both");
-			txtOutputFileName = AddTextBox(gbData, "Log file:", 76, 0);
+			txtOutputFileName = AddTextBox(gbData, "txtOutputFileName", "Log file:", 76, 0);
 			txtOutputFileName.Width = 250;
 			Button butBrowse = new Button();
 			butBrowse.Text = "...";
@@ -97,6 +99,7 @@ namespace Daldevel.TcpSpy.Forms
 			gbData.Controls.Add(chkStartImmediatly);
 
 			Button butOK = new Button();
+			butOK.Name = "butOK";
 			butOK.Text = "OK";
 			butOK.Location = new Point(270, 544);
 			butOK.DialogResult = DialogResult.OK;
@@ -140,10 +143,11 @@ namespace Daldevel.TcpSpy.Forms
 		/// <summary>
 		/// A labelled text box in the left (column 0) or right (column 1) half of a row.
 		/// </summary>
-		private static TextBox AddTextBox(GroupBox aGroup, string aLabel, int aTop, int aColumn)
+		private static TextBox AddTextBox(GroupBox aGroup, string aName, string aLabel, int aTop, int aColumn)
 		{
 			AddLabel(aGroup, aLabel, aColumn == 0 ? 10 : 290, aTop);
 			TextBox lText = new TextBox();
+			lText.Name = aName;
 			lText.Location = new Point(aColumn == 0 ? 110 : 330, aTop);
 			lText.Width = aColumn == 0 ? 160 : 70;
 			aGroup.Controls.Add(lText);
