@@ -62,6 +62,27 @@ namespace TcpSpy.Tests
             public void Dispose() { fAction(); }
         }
 
+        /// <summary>
+        /// One closed connection carrying one request and its response, given to the session as
+        /// the capture engines hand them on.
+        /// </summary>
+        public static ConnectionView Capture(ProfileSession aSession, string aRequest, string aResponse)
+        {
+            Guid lId = Guid.NewGuid();
+            DateTime lStart = DateTime.Now;
+            byte[] lRequest = Encoding.ASCII.GetBytes(aRequest);
+            byte[] lResponse = Encoding.ASCII.GetBytes(aResponse);
+            aSession.ConnectionOpenned(new ConnectionStatusEventArgs("127.0.0.1:5000", lId, Guid.Empty, 0, 0, lStart, lStart));
+            aSession.ConnectionStatusChanged(new ReceivedDataEventArgs("127.0.0.1:5000", lId, lRequest.Length, 0, lStart, lRequest));
+            aSession.ConnectionStatusChanged(new SentDataEventArgs("127.0.0.1:5000", lId, lRequest.Length, lResponse.Length, lStart, lResponse));
+            return aSession.ConnectionClosed(new ConnectionStatusEventArgs("127.0.0.1:5000", lId, Guid.Empty, lRequest.Length, lResponse.Length, lStart, DateTime.Now));
+        }
+
+        public static string Response(string aContentType, string aBody)
+        {
+            return "HTTP/1.1 200 OK\r\nContent-Type: " + aContentType + "\r\nContent-Length: " + aBody.Length + "\r\n\r\n" + aBody;
+        }
+
         public static T Find<T>(System.Windows.Forms.Control aParent, string aName) where T : System.Windows.Forms.Control
         {
             return (T)aParent.Controls.Find(aName, true)[0];
