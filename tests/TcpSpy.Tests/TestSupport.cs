@@ -70,8 +70,8 @@ namespace TcpSpy.Tests
         {
             Guid lId = Guid.NewGuid();
             DateTime lStart = DateTime.Now;
-            byte[] lRequest = Encoding.ASCII.GetBytes(aRequest);
-            byte[] lResponse = Encoding.ASCII.GetBytes(aResponse);
+            byte[] lRequest = Encoding.GetEncoding(28591).GetBytes(aRequest);
+            byte[] lResponse = Encoding.GetEncoding(28591).GetBytes(aResponse);
             aSession.ConnectionOpenned(new ConnectionStatusEventArgs("127.0.0.1:5000", lId, Guid.Empty, 0, 0, lStart, lStart));
             aSession.ConnectionStatusChanged(new ReceivedDataEventArgs("127.0.0.1:5000", lId, lRequest.Length, 0, lStart, lRequest));
             aSession.ConnectionStatusChanged(new SentDataEventArgs("127.0.0.1:5000", lId, lRequest.Length, lResponse.Length, lStart, lResponse));
