@@ -8,7 +8,7 @@ dotnet build examples/HttpSpyExample/HttpSpyExample.csproj -nologo -v q
 dotnet build tests/TcpSpy.Tests/TcpSpy.Tests.csproj -nologo -v q
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
 set +e
-xvfb-run -a mono "$runner" tests/TcpSpy.Tests/bin/Debug/net48/TcpSpy.Tests.dll -noappdomain -parallel none | tee /tmp/tcpspy-tests.log
+xvfb-run -a mono "$runner" tests/TcpSpy.Tests/bin/Debug/net48/TcpSpy.Tests.dll -noshadow -parallel none | tee /tmp/tcpspy-tests.log
 status=${PIPESTATUS[0]}
 summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" /tmp/tcpspy-tests.log | tail -1)
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')

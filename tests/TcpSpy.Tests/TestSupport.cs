@@ -144,10 +144,10 @@ namespace TcpSpy.Tests
         private readonly Func<string, string, KeyValuePair<string, byte[]>> fHandler;
         public readonly List<string> Requests = new List<string>();
 
-        public TestHttpServer(Func<string, string, KeyValuePair<string, byte[]>> aHandler)
+        public TestHttpServer(Func<string, string, KeyValuePair<string, byte[]>> aHandler, int aPort = 0)
         {
             fHandler = aHandler;
-            fListener = new TcpListener(IPAddress.Loopback, 0);
+            fListener = new TcpListener(IPAddress.Loopback, aPort);
             fListener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }
