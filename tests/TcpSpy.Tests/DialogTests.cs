@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Daldevel.TcpSpy.Business;
 using Daldevel.TcpSpy.Forms;
+using Daldevel.TcpSpy.Frames;
 using Daldevel.TcpSpy.Manager;
 using Xunit;
 
@@ -34,6 +36,43 @@ namespace TcpSpy.Tests
                 Assert.Equal(9090, Core.Options.SourcePort);
                 Assert.Equal(81, Core.Options.DestinationPort);
             }
+        }
+    
+        [Fact]
+        public void SaveAsAsksForTheFileOfTheSession()
+        {
+            ProfileSession lSession = new ProfileSession("capture");
+            lSession.Modified = true;
+            using (FrmSession lForm = new FrmSession(lSession))
+            {
+                lForm.Show();
+                Assert.Equal("capture", TestSupport.Find<TextBox>(lForm, "txtName").Text);
+                Button lOK = TestSupport.Find<Button>(lForm, "butOK");
+                Assert.Single(TestSupport.CloseMessageBoxes(lOK.PerformClick));
+                Assert.Null(lSession.FileName);
+
+                TestSupport.Find<TextBox>(lForm, "txtName").Text = "renamed";
+                TestSupport.Find<TextBox>(lForm, "txtFileName").Text = "/tmp/capture.xml";
+                lOK.PerformClick();
+                Assert.Equal("/tmp/capture.xml", lSession.FileName);
+                Assert.Equal("renamed *", lSession.Name);
+            }
+        }
+
+        [Fact]
+        public void TriggersEditTheThresholdsOfTheOptions()
+        {
+            TestSupport.NewMonitoringSession();
+            FreTriggers lTriggers = new FreTriggers();
+            lTriggers.LoadOptions();
+            NumericUpDown[] lValues = lTriggers.Controls.OfType<NumericUpDown>().ToArray();
+            lValues[0].Value = 1000;
+            lValues[2].Value = 250;
+            lTriggers.Controls.OfType<CheckBox>().Single().Checked = true;
+            Assert.Equal(1000, Core.Options.SentDataTrigger);
+            Assert.Equal(0, Core.Options.ReceivedDataTrigger);
+            Assert.Equal(250, Core.Options.DurationTrigger);
+            Assert.True(Core.Options.EnableTriggers);
         }
     }
 }

@@ -32,10 +32,10 @@ namespace Daldevel.TcpSpy.Forms
 			MinimizeBox = false;
 			StartPosition = FormStartPosition.CenterParent;
 			ClientSize = new Size(400, 200);
-			txtName = AddField("Name:", 16, 20);
-			txtDescription = AddField("Description:", 46, 60);
+			txtName = AddField("txtName", "Name:", 16, 20);
+			txtDescription = AddField("txtDescription", "Description:", 46, 60);
 			txtDescription.Multiline = true;
-			txtFileName = AddField("File:", 116, 20);
+			txtFileName = AddField("txtFileName", "File:", 116, 20);
 			txtFileName.Width = 240;
 			Button butBrowse = new Button();
 			butBrowse.Text = "...";
@@ -57,6 +57,7 @@ namespace Daldevel.TcpSpy.Forms
 			txtFileName.Text = aSession.FileName;
 
 			Button butOK = new Button();
+			butOK.Name = "butOK";
 			butOK.Text = "OK";
 			butOK.DialogResult = DialogResult.OK;
 			butOK.Location = new Point(232, 164);
@@ -71,13 +72,14 @@ namespace Daldevel.TcpSpy.Forms
 			CancelButton = butCancel;
 		}
 
-		private TextBox AddField(string aLabel, int aTop, int aHeight)
+		private TextBox AddField(string aName, string aLabel, int aTop, int aHeight)
 		{
 			Label lLabel = new Label();
 			lLabel.Text = aLabel;
 			lLabel.Location = new Point(12, aTop + 3);
 			lLabel.AutoSize = true;
 			TextBox lText = new TextBox();
+			lText.Name = aName;
 			lText.Location = new Point(110, aTop);
 			lText.Size = new Size(278, aHeight);
 			Controls.Add(lLabel);
