@@ -572,7 +572,7 @@ namespace Daldevel.TcpSpy.Forms
 
 		private void mnuPause_Click(object sender, EventArgs e)
 		{
-			if (Core.Paused)
+			if (!Core.Paused)
 			{
 				FreMessages.LogMessage("Spy paused");
 			}
