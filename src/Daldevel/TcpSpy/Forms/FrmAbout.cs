@@ -11,12 +11,7 @@ namespace Daldevel.TcpSpy.Forms
 		protected override void DoInitializeComponent()
 		{
 			base.DoInitializeComponent();
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size(320, 150);
+			InitializeDialog(320, 150);
 
 			Label lblProduct = new Label();
 			lblProduct.Text = Consts.DEFAULT_FORM_TITLE;
@@ -33,13 +28,8 @@ namespace Daldevel.TcpSpy.Forms
 			lnkVendor.Location = new Point(18, 72);
 			lnkVendor.AutoSize = true;
 			lnkVendor.LinkClicked += delegate { System.Diagnostics.Process.Start("http://" + lnkVendor.Text); };
-			Button butOK = new Button();
-			butOK.Text = "OK";
-			butOK.DialogResult = DialogResult.OK;
-			butOK.Location = new Point(228, 112);
-			Controls.AddRange(new Control[] { lblProduct, lblVersion, lnkVendor, butOK });
-			AcceptButton = butOK;
-			CancelButton = butOK;
+			Controls.AddRange(new Control[] { lblProduct, lblVersion, lnkVendor });
+			AcceptButton = CancelButton = AddButton(this, "butOK", "OK", DialogResult.OK, 228, 112);
 		}
 
 		protected override string FormTitle

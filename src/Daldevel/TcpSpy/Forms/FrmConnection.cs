@@ -37,12 +37,7 @@ namespace Daldevel.TcpSpy.Forms
 		protected override void DoInitializeComponent()
 		{
 			base.DoInitializeComponent();
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size(440, 580);
+			InitializeDialog(440, 580);
 
 			rbWebSite = new RadioButton();
 			rbWebSite.Name = "rbWebSite";
@@ -81,9 +76,7 @@ namespace Daldevel.TcpSpy.Forms
 			cbLogType = AddComboBox(gbData, "Log to:", 48, "Memory", "File", "Both");
 			txtOutputFileName = AddTextBox(gbData, "txtOutputFileName", "Log file:", 76, 0);
 			txtOutputFileName.Width = 250;
-			Button butBrowse = new Button();
-			butBrowse.Text = "...";
-			butBrowse.Location = new Point(370, 74);
+			Button butBrowse = AddButton(gbData, "butBrowse", "...", DialogResult.None, 370, 74);
 			butBrowse.Width = 30;
 			butBrowse.Click += delegate
 			{
@@ -91,27 +84,16 @@ namespace Daldevel.TcpSpy.Forms
 				if (!String.IsNullOrEmpty(lFileName))
 					txtOutputFileName.Text = lFileName;
 			};
-			gbData.Controls.Add(butBrowse);
 			chkStartImmediatly = new CheckBox();
 			chkStartImmediatly.Text = "Start the spy now";
 			chkStartImmediatly.Location = new Point(10, 108);
 			chkStartImmediatly.AutoSize = true;
 			gbData.Controls.Add(chkStartImmediatly);
 
-			Button butOK = new Button();
-			butOK.Name = "butOK";
-			butOK.Text = "OK";
-			butOK.Location = new Point(270, 544);
-			butOK.DialogResult = DialogResult.OK;
+			Button butOK = AddButton(this, "butOK", "OK", DialogResult.OK, 270, 544);
 			butOK.Click += butOK_Click;
-			Button butCancel = new Button();
-			butCancel.Text = "Cancel";
-			butCancel.Location = new Point(352, 544);
-			butCancel.DialogResult = DialogResult.Cancel;
-			Controls.Add(butOK);
-			Controls.Add(butCancel);
 			AcceptButton = butOK;
-			CancelButton = butCancel;
+			CancelButton = AddButton(this, "butCancel", "Cancel", DialogResult.Cancel, 352, 544);
 
 			LoadOptions();
 		}
@@ -131,27 +113,12 @@ namespace Daldevel.TcpSpy.Forms
 			return lGroup;
 		}
 
-		private static void AddLabel(GroupBox aGroup, string aText, int aLeft, int aTop)
-		{
-			Label lLabel = new Label();
-			lLabel.Text = aText;
-			lLabel.Location = new Point(aLeft, aTop + 3);
-			lLabel.AutoSize = true;
-			aGroup.Controls.Add(lLabel);
-		}
-
 		/// <summary>
 		/// A labelled text box in the left (column 0) or right (column 1) half of a row.
 		/// </summary>
 		private static TextBox AddTextBox(GroupBox aGroup, string aName, string aLabel, int aTop, int aColumn)
 		{
-			AddLabel(aGroup, aLabel, aColumn == 0 ? 10 : 290, aTop);
-			TextBox lText = new TextBox();
-			lText.Name = aName;
-			lText.Location = new Point(aColumn == 0 ? 110 : 330, aTop);
-			lText.Width = aColumn == 0 ? 160 : 70;
-			aGroup.Controls.Add(lText);
-			return lText;
+			return AddTextBox(aGroup, aName, aLabel, aColumn == 0 ? 10 : 290, aColumn == 0 ? 110 : 330, aTop, aColumn == 0 ? 160 : 70);
 		}
 
 		private static ComboBox AddComboBox(GroupBox aGroup, string aLabel, int aTop, params string[] aItems)

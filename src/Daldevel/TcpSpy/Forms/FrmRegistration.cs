@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using Daldevel.TcpSpy.Manager;
 
@@ -17,51 +16,21 @@ namespace Daldevel.TcpSpy.Forms
 		protected override void DoInitializeComponent()
 		{
 			base.DoInitializeComponent();
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size(360, 130);
-			txtName = AddField("Name:", 16);
-			txtSerial = AddField("Serial:", 46);
+			InitializeDialog(360, 130);
+			txtName = AddTextBox(this, "txtName", "Name:", 12, 80, 16, 268);
+			txtSerial = AddTextBox(this, "txtSerial", "Serial:", 12, 80, 46, 268);
 			txtName.Text = Core.Options.RegistrationName;
 			txtSerial.Text = Core.Options.RegistrationSerial;
 
-			Button butTrial = new Button();
-			butTrial.Text = "Trial";
-			butTrial.Location = new Point(12, 90);
-			butTrial.Click += delegate
+			AddButton(this, "butTrial", "Trial", DialogResult.OK, 12, 90).Click += delegate
 			{
 				txtSerial.Text = "Trial";
 				butOK_Click(null, EventArgs.Empty);
-				DialogResult = DialogResult.OK;
 			};
-			Button butOK = new Button();
-			butOK.Text = "Register";
-			butOK.DialogResult = DialogResult.OK;
-			butOK.Location = new Point(190, 90);
+			Button butOK = AddButton(this, "butOK", "Register", DialogResult.OK, 190, 90);
 			butOK.Click += butOK_Click;
-			Button butCancel = new Button();
-			butCancel.Text = "Cancel";
-			butCancel.DialogResult = DialogResult.Cancel;
-			butCancel.Location = new Point(272, 90);
-			Controls.AddRange(new Control[] { butTrial, butOK, butCancel });
 			AcceptButton = butOK;
-			CancelButton = butCancel;
-		}
-
-		private TextBox AddField(string aLabel, int aTop)
-		{
-			Label lLabel = new Label();
-			lLabel.Text = aLabel;
-			lLabel.Location = new Point(12, aTop + 3);
-			lLabel.AutoSize = true;
-			TextBox lText = new TextBox();
-			lText.Location = new Point(80, aTop);
-			lText.Width = 268;
-			Controls.Add(lLabel);
-			Controls.Add(lText);
-			return lText;
+			CancelButton = AddButton(this, "butCancel", "Cancel", DialogResult.Cancel, 272, 90);
 		}
 
 		protected override string FormTitle

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using Daldevel.TcpSpy.Business;
 using Daldevel.TcpSpy.Helpers;
@@ -27,19 +26,13 @@ namespace Daldevel.TcpSpy.Forms
 		{
 			fSession = aSession;
 			fPropertiesOnly = aPropertiesOnly;
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size(400, 200);
-			txtName = AddField("txtName", "Name:", 16, 20);
-			txtDescription = AddField("txtDescription", "Description:", 46, 60);
+			InitializeDialog(400, 200);
+			txtName = AddTextBox(this, "txtName", "Name:", 12, 110, 16, 278);
+			txtDescription = AddTextBox(this, "txtDescription", "Description:", 12, 110, 46, 278);
 			txtDescription.Multiline = true;
-			txtFileName = AddField("txtFileName", "File:", 116, 20);
-			txtFileName.Width = 240;
-			Button butBrowse = new Button();
-			butBrowse.Text = "...";
-			butBrowse.Location = new Point(358, 115);
+			txtDescription.Height = 60;
+			txtFileName = AddTextBox(this, "txtFileName", "File:", 12, 110, 116, 240);
+			Button butBrowse = AddButton(this, "butBrowse", "...", DialogResult.None, 358, 115);
 			butBrowse.Width = 30;
 			butBrowse.Click += delegate
 			{
@@ -47,7 +40,6 @@ namespace Daldevel.TcpSpy.Forms
 				if (!String.IsNullOrEmpty(lFileName))
 					txtFileName.Text = lFileName;
 			};
-			Controls.Add(butBrowse);
 			txtFileName.Enabled = butBrowse.Enabled = !aPropertiesOnly;
 
 			// The name shown ends with " *" while the session is modified; that mark is no part of it.
@@ -56,35 +48,10 @@ namespace Daldevel.TcpSpy.Forms
 			txtDescription.Text = aSession.Description;
 			txtFileName.Text = aSession.FileName;
 
-			Button butOK = new Button();
-			butOK.Name = "butOK";
-			butOK.Text = "OK";
-			butOK.DialogResult = DialogResult.OK;
-			butOK.Location = new Point(232, 164);
+			Button butOK = AddButton(this, "butOK", "OK", DialogResult.OK, 232, 164);
 			butOK.Click += butOK_Click;
-			Button butCancel = new Button();
-			butCancel.Text = "Cancel";
-			butCancel.DialogResult = DialogResult.Cancel;
-			butCancel.Location = new Point(314, 164);
-			Controls.Add(butOK);
-			Controls.Add(butCancel);
 			AcceptButton = butOK;
-			CancelButton = butCancel;
-		}
-
-		private TextBox AddField(string aName, string aLabel, int aTop, int aHeight)
-		{
-			Label lLabel = new Label();
-			lLabel.Text = aLabel;
-			lLabel.Location = new Point(12, aTop + 3);
-			lLabel.AutoSize = true;
-			TextBox lText = new TextBox();
-			lText.Name = aName;
-			lText.Location = new Point(110, aTop);
-			lText.Size = new Size(278, aHeight);
-			Controls.Add(lLabel);
-			Controls.Add(lText);
-			return lText;
+			CancelButton = AddButton(this, "butCancel", "Cancel", DialogResult.Cancel, 314, 164);
 		}
 
 		protected override string FormTitle

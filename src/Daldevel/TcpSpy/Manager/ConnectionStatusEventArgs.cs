@@ -64,13 +64,13 @@ namespace Daldevel.TcpSpy.Manager
     }
 
     /// <summary>
-    /// A chunk going from the server back to the client.
+    /// A chunk of data of a connection.
     /// </summary>
-    public class SentDataEventArgs : ConnectionStatusEventArgs
+    public abstract class DataEventArgs : ConnectionStatusEventArgs
     {
         private readonly byte[] fDataBytes;
 
-        public SentDataEventArgs(string aSource, Guid aConnectionID, long aByteReceived, long aByteSent, DateTime aStartTime, byte[] aDataBytes)
+        protected DataEventArgs(string aSource, Guid aConnectionID, long aByteReceived, long aByteSent, DateTime aStartTime, byte[] aDataBytes)
             : base(aSource, aConnectionID, Guid.Empty, aByteReceived, aByteSent, aStartTime, DateTime.Now)
         {
             fDataBytes = aDataBytes;
@@ -83,21 +83,24 @@ namespace Daldevel.TcpSpy.Manager
     }
 
     /// <summary>
+    /// A chunk going from the server back to the client.
+    /// </summary>
+    public class SentDataEventArgs : DataEventArgs
+    {
+        public SentDataEventArgs(string aSource, Guid aConnectionID, long aByteReceived, long aByteSent, DateTime aStartTime, byte[] aDataBytes)
+            : base(aSource, aConnectionID, aByteReceived, aByteSent, aStartTime, aDataBytes)
+        {
+        }
+    }
+
+    /// <summary>
     /// A chunk going from the client to the server.
     /// </summary>
-    public class ReceivedDataEventArgs : ConnectionStatusEventArgs
+    public class ReceivedDataEventArgs : DataEventArgs
     {
-        private readonly byte[] fDataBytes;
-
         public ReceivedDataEventArgs(string aSource, Guid aConnectionID, long aByteReceived, long aByteSent, DateTime aStartTime, byte[] aDataBytes)
-            : base(aSource, aConnectionID, Guid.Empty, aByteReceived, aByteSent, aStartTime, DateTime.Now)
+            : base(aSource, aConnectionID, aByteReceived, aByteSent, aStartTime, aDataBytes)
         {
-            fDataBytes = aDataBytes;
-        }
-
-        public byte[] DataBytes
-        {
-            get { return fDataBytes; }
         }
     }
 
