@@ -82,5 +82,44 @@ namespace TcpSpy.Tests
                 Assert.Equal("http://" + lHost + "/public", lSession.Requests[0].WebUrl);
             }
         }
+    
+        [Fact]
+        public void TunnelsAConnectRequest()
+        {
+            ProfileSession lSession = TestSupport.NewMonitoringSession();
+            TcpListener lEcho = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            lEcho.Start();
+            new System.Threading.Thread(() =>
+            {
+                using (Socket lSocket = lEcho.AcceptSocket())
+                {
+                    byte[] lBuffer = new byte[100];
+                    int lCount;
+                    while ((lCount = lSocket.Receive(lBuffer)) > 0)
+                        lSocket.Send(lBuffer, lCount, SocketFlags.None);
+                }
+            }) { IsBackground = true }.Start();
+            using (TestSupport.Wire(lSession, new List<string>()))
+            using (HttpSniffer lSniffer = new HttpSniffer())
+            {
+                Core.Options.WebListenPort = TestSupport.FreePort();
+                lSniffer.Start();
+                string lTarget = "127.0.0.1:" + ((System.Net.IPEndPoint)lEcho.LocalEndpoint).Port;
+                using (TcpClient lClient = new TcpClient("127.0.0.1", Core.Options.WebListenPort))
+                {
+                    NetworkStream lStream = lClient.GetStream();
+                    byte[] lConnect = Encoding.ASCII.GetBytes("CONNECT " + lTarget + " HTTP/1.1\r\nHost: " + lTarget + "\r\n\r\n");
+                    lStream.Write(lConnect, 0, lConnect.Length);
+                    byte[] lBuffer = new byte[100];
+                    string lAnswer = Encoding.ASCII.GetString(lBuffer, 0, lStream.Read(lBuffer, 0, lBuffer.Length));
+                    Assert.Equal("HTTP/1.1 200 Connection established\r\n\r\n", lAnswer);
+                    lStream.Write(Encoding.ASCII.GetBytes("ping"), 0, 4);
+                    Assert.Equal("ping", Encoding.ASCII.GetString(lBuffer, 0, lStream.Read(lBuffer, 0, lBuffer.Length)));
+                }
+                Assert.True(TestSupport.WaitFor(() => lSession.Connections.Count == 1 && lSession.Connections[0].Status == ConnectionStatus.Closed));
+                Assert.Equal(200, lSession.Requests[0].HttpCode);
+            }
+            lEcho.Stop();
+        }
     }
 }
