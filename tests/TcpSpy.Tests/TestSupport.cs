@@ -93,19 +93,25 @@ namespace TcpSpy.Tests
         /// </summary>
         public static List<string> CloseMessageBoxes(Action aAction)
         {
+            return CloseForms(f => f.GetType().Name.Contains("MessageBox"), aAction);
+        }
+
+        /// <summary>
+        /// Runs the action, closing each form that it opens and that matches; returns their
+        /// captions.
+        /// </summary>
+        public static List<string> CloseForms(Func<System.Windows.Forms.Form, bool> aMatch, Action aAction)
+        {
             List<string> lTexts = new List<string>();
             using (System.Windows.Forms.Timer lTimer = new System.Windows.Forms.Timer())
             {
                 lTimer.Interval = 100;
                 lTimer.Tick += delegate
                 {
-                    foreach (System.Windows.Forms.Form lForm in new List<System.Windows.Forms.Form>(System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()))
+                    foreach (System.Windows.Forms.Form lForm in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(aMatch).ToList())
                     {
-                        if (lForm.GetType().Name.Contains("MessageBox"))
-                        {
-                            lTexts.Add(lForm.Text);
-                            lForm.Close();
-                        }
+                        lTexts.Add(lForm.Text);
+                        lForm.Close();
                     }
                 };
                 lTimer.Start();
