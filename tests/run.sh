@@ -6,7 +6,7 @@ cd "$(dirname "$0")/.."
 dotnet build src/Daldevel/TcpSpy.csproj -nologo -v q
 dotnet build examples/HttpSpyExample/HttpSpyExample.csproj -nologo -v q
 dotnet build tests/TcpSpy.Tests/TcpSpy.Tests.csproj -nologo -v q
-runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
+runner=${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 set +e
 xvfb-run -a mono "$runner" tests/TcpSpy.Tests/bin/Debug/net48/TcpSpy.Tests.dll -noshadow -parallel none | tee /tmp/tcpspy-tests.log
 status=${PIPESTATUS[0]}
