@@ -41,7 +41,6 @@ namespace HttpSpy.Forms
 		public const int SIF_RANGE = 0x1;
 		public const int SIF_PAGE = 0x2;
 		public const int SIF_POS = 0x4;
-		public const int SIF_DISABLENOSCROLL = 0x8;
 		public const int SIF_TRACKPOS = 0x10;
 
 		[DllImport("user32.dll")]
