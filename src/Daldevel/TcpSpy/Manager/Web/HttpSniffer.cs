@@ -132,6 +132,19 @@ namespace Daldevel.TcpSpy.Manager.Web
             return null;
         }
 
+        /// <summary>
+        /// The host of the session's Host header, without its port and IPv6 brackets; the port
+        /// is found by the same rule as HttpSnifferSession.Port.
+        /// </summary>
+        internal static string HostName(HttpSnifferSession aSession)
+        {
+            string lHost = aSession.Host;
+            int lColon = lHost.LastIndexOf(':');
+            if (lColon > lHost.LastIndexOf(']'))
+                lHost = lHost.Substring(0, lColon);
+            return lHost.Trim('[', ']');
+        }
+
         private static string SourceOf(HttpSnifferSession aSession)
         {
             return aSession.ClientIP + ":" + aSession.ClientPort;
@@ -632,10 +645,7 @@ namespace Daldevel.TcpSpy.Manager.Web
             {
                 try
                 {
-                    string lHost = fSession.Host;
-                    int lColon = lHost.LastIndexOf(':');
-                    if (lColon > lHost.LastIndexOf(']'))
-                        lHost = lHost.Substring(0, lColon);
+                    string lHost = HostName(fSession);
                     string lPoolKey = lHost + ":" + fSession.Port;
                     if (fWrapperServer == null)
                     {
@@ -644,7 +654,7 @@ namespace Daldevel.TcpSpy.Manager.Web
                         if (fWrapperServer == null)
                         {
                             TcpClient lClient = new TcpClient();
-                            lClient.Connect(lHost.Trim('[', ']'), fSession.Port);
+                            lClient.Connect(lHost, fSession.Port);
                             fWrapperServer = new SocketWrapper(lClient.Client, lPoolKey);
                         }
                     }

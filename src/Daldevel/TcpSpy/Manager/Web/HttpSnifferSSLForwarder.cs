@@ -18,8 +18,7 @@ namespace Daldevel.TcpSpy.Manager.Web
             Socket lServer;
             try
             {
-                string lHost = aSession.Host.Substring(0, aSession.Host.LastIndexOf(':') > aSession.Host.LastIndexOf(']') ? aSession.Host.LastIndexOf(':') : aSession.Host.Length);
-                lServer = new TcpClient(lHost.Trim('[', ']'), aSession.Port).Client;
+                lServer = new TcpClient(HttpSniffer.HostName(aSession), aSession.Port).Client;
             }
             catch (Exception)
             {
