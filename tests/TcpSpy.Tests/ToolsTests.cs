@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Reflection;
 using System.Text;
+using Daldevel.TcpSpy.Forms;
 using Daldevel.TcpSpy.Helpers;
 using Daldevel.ToolBox.Component;
+using System.Windows.Forms;
 using Xunit;
 
 namespace TcpSpy.Tests
@@ -56,6 +59,28 @@ namespace TcpSpy.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("WININET_CACHE_DIR", null);
+            }
+        }
+
+        [Fact]
+        public void OpenInternetOptionsStartsTheControlPanelOfInternetOptions()
+        {
+            string lStubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/bin"));
+            string lLog = Path.Combine(Path.GetTempPath(), "tcpspy-stub-" + Guid.NewGuid() + ".log");
+            string lPath = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", lStubs + Path.PathSeparator + lPath);
+            Environment.SetEnvironmentVariable("STUB_LOG", lLog);
+            try
+            {
+                using (FrmMain lForm = new FrmMain())
+                    ((ToolStripMenuItem)typeof(FrmMain).GetField("mnuOpenInternetOptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lForm)).PerformClick();
+                Assert.True(TestSupport.WaitFor(() => File.Exists(lLog)));
+                Assert.Equal("shell32.dll,Control_RunDLL inetcpl.cpl", File.ReadAllText(lLog).Trim());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", lPath);
+                Environment.SetEnvironmentVariable("STUB_LOG", null);
             }
         }
     }
