@@ -16,22 +16,34 @@ namespace TcpSpy.Tests
         {
             TestSupport.NewMonitoringSession();
             using (FrmConnection lForm = new FrmConnection())
+            using (Timer lTimer = new Timer())
             {
-                lForm.Show();
-                TestSupport.Find<RadioButton>(lForm, "rbNative").Checked = true;
-                TestSupport.Find<TextBox>(lForm, "txtSourcePort").Text = "70000";
-                TestSupport.Find<TextBox>(lForm, "txtDestinationPort").Text = "81";
+                // The dialog is opened as the program opens it. The first tick types a mistake
+                // and presses OK; the dialog must still be open for the second tick to mend it.
+                List<string> lMessages = null;
+                ProfileType lTypeAfterMistake = ProfileType.NativeObject;
                 Button lOK = TestSupport.Find<Button>(lForm, "butOK");
-
-                List<string> lMessages = TestSupport.CloseMessageBoxes(lOK.PerformClick);
+                lTimer.Interval = 200;
+                lTimer.Tick += delegate
+                {
+                    lTimer.Stop();
+                    if (lMessages == null)
+                    {
+                        TestSupport.Find<RadioButton>(lForm, "rbNative").Checked = true;
+                        TestSupport.Find<TextBox>(lForm, "txtSourcePort").Text = "70000";
+                        TestSupport.Find<TextBox>(lForm, "txtDestinationPort").Text = "81";
+                        lMessages = TestSupport.CloseMessageBoxes(lOK.PerformClick);
+                        lTimer.Start();
+                        return;
+                    }
+                    lTypeAfterMistake = Core.Options.ProfileType;
+                    TestSupport.Find<TextBox>(lForm, "txtSourcePort").Text = "9090";
+                    lOK.PerformClick();
+                };
+                lTimer.Start();
+                Assert.Equal(DialogResult.OK, lForm.ShowDialog());
                 Assert.Single(lMessages);
-                Assert.Equal(DialogResult.None, lForm.DialogResult);
-                Assert.Equal(ProfileType.WebSite, Core.Options.ProfileType);
-                Assert.Equal(8080, Core.Options.SourcePort);
-
-                TestSupport.Find<TextBox>(lForm, "txtSourcePort").Text = "9090";
-                Assert.Empty(TestSupport.CloseMessageBoxes(lOK.PerformClick));
-                Assert.Equal(DialogResult.OK, lForm.DialogResult);
+                Assert.Equal(ProfileType.WebSite, lTypeAfterMistake);
                 Assert.Equal(ProfileType.NativeObject, Core.Options.ProfileType);
                 Assert.Equal(9090, Core.Options.SourcePort);
                 Assert.Equal(81, Core.Options.DestinationPort);

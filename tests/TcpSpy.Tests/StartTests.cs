@@ -31,6 +31,19 @@ namespace TcpSpy.Tests
                 Assert.Same(Core.MonitoringSession, lForm.FreInspectors.CurrentSession);
                 Assert.Equal(ServerState.Stopped, Core.ServerState);
                 Assert.Equal("Monitoring - detailled requests", lForm.MonitoringTabText);
+
+                // Behind the edition gate: a reopened session gets a tab, and closing it while
+                // it holds the focus leaves the monitoring tab.
+                TabControl lTabs = TestSupport.Find<TabControl>(lForm, "tcInspectorSessions");
+                typeof(FrmMain).GetMethod("LoadSession", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(ProfileSession) }, null)
+                    .Invoke(lForm, new object[] { new ProfileSession("saved") });
+                lTabs.SelectedIndex = 1;
+                Application.DoEvents();
+                Assert.True(lTabs.SelectedTab.SelectNextControl(null, true, true, true, false));
+                typeof(FrmMain).GetMethod("mnuCloseSession_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lForm, new object[] { null, null });
+                Application.DoEvents();
+                Assert.Equal(1, lTabs.TabCount);
+                Assert.Same(Core.MonitoringSession, lForm.CurrentSession);
             }
             finally
             {

@@ -35,7 +35,7 @@ namespace HttpSpy.Forms
 			m_BodyCheckBox = AddCheckBox("Body", 212);
 			Button okButton = new Button();
 			okButton.Text = "OK";
-			okButton.DialogResult = DialogResult.OK;
+			okButton.DialogResult = DialogResult.None;
 			okButton.Location = new Point(192, 132);
 			okButton.Click += new EventHandler(OKButton_Click);
 			Button cancelButton = new Button();
@@ -98,7 +98,6 @@ namespace HttpSpy.Forms
 				if (m_NameTextBox.Text.Length == 0 || regex.ToString().Length == 0 || searchFlags == 0)
 				{
 					MessageBox.Show(this, "You need to enter a filter Name, Regular Expression, and to specify at least one part of a messages to search.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
-					DialogResult = DialogResult.None;
 				}
 				else
 				{
@@ -111,7 +110,6 @@ namespace HttpSpy.Forms
 			catch (ArgumentException)
 			{
 				MessageBox.Show(this, "The regular expression is invalid.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-				DialogResult = DialogResult.None;
 			}
 		}
 	}

@@ -152,9 +152,8 @@ namespace HttpSpy.Forms
 					|| searchFlags == 0)
 				{
 					MessageBox.Show(this, "You need to enter a filter Name, Regular Expression, and to specify at least one part of a messages to search.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
-					// OK's DialogResult is preset to OK in the designer. Resetting it to None here
-					// keeps the dialog open so the user can correct the input.
-					DialogResult = DialogResult.None;
+					// OK's DialogResult is None, so the dialog stays open for the user to correct
+					// the input.
 				}
 				else
 				{
@@ -170,7 +169,6 @@ namespace HttpSpy.Forms
 			catch (System.ArgumentException)
 			{
 				MessageBox.Show(this, "The regular expression is invalid.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-				DialogResult = DialogResult.None;
 			}
 		}
 
@@ -277,7 +275,7 @@ namespace HttpSpy.Forms
 			//
 			// m_OKButton
 			//
-			this.m_OKButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+			this.m_OKButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.m_OKButton.Location = new System.Drawing.Point(75, 305);
 			this.m_OKButton.Name = "m_OKButton";
 			this.m_OKButton.TabIndex = 2;

@@ -90,7 +90,7 @@ namespace Daldevel.TcpSpy.Forms
 			chkStartImmediatly.AutoSize = true;
 			gbData.Controls.Add(chkStartImmediatly);
 
-			Button butOK = AddButton(this, "butOK", "OK", DialogResult.OK, 270, 544);
+			Button butOK = AddButton(this, "butOK", "OK", DialogResult.None, 270, 544);
 			butOK.Click += butOK_Click;
 			AcceptButton = butOK;
 			CancelButton = AddButton(this, "butCancel", "Cancel", DialogResult.Cancel, 352, 544);
@@ -139,6 +139,7 @@ namespace Daldevel.TcpSpy.Forms
 			TextBox lText = new TextBox();
 			lText.Multiline = true;
 			lText.ScrollBars = ScrollBars.Vertical;
+			lText.AcceptsReturn = true;
 			lText.Location = new Point(10, fTop + 20);
 			lText.Size = new Size(390, 50);
 			aGroup.Controls.Add(lText);
@@ -201,9 +202,6 @@ namespace Daldevel.TcpSpy.Forms
 
 		private void butOK_Click(object sender, EventArgs e)
 		{
-			// The OK button carries DialogResult.OK; clearing it keeps the dialog open with
-			// nothing stored.
-			DialogResult = DialogResult.None;
 			int lSourcePort = 0, lDestinationPort = 0, lWebListenPort = 0;
 			if (rbNative.Checked && !(CheckAddress(txtSourceIP, "source IP") && CheckPort(txtSourcePort, "source port", out lSourcePort)
 				&& CheckAddress(txtDestinationIP, "destination IP") && CheckPort(txtDestinationPort, "destination port", out lDestinationPort)))

@@ -148,6 +148,8 @@ namespace Daldevel.TcpSpy.Forms
 			}
 			if (_mySession != null)
 			{
+				// Mono's TabControl fails when the selected last page is removed.
+				tcInspectorSessions.SelectedIndex = 0;
 				tcInspectorSessions.TabPages.Remove(_mySession);
 			}
 		}

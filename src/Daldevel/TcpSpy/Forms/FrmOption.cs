@@ -80,9 +80,6 @@ namespace Daldevel.TcpSpy.Forms
 			if(String.IsNullOrEmpty(this.txtOutputFileName.Text) || (!String.IsNullOrEmpty(curDir) && !System.IO.Directory.Exists(curDir)))
 			{
                 GuiHelper.ShowValidationMessage("Invalid log filename directory!");
-			    // The OK button carries DialogResult.OK, so resetting it keeps the dialog open,
-			    // and nothing is saved.
-			    DialogResult = DialogResult.None;
 			    return;
 			}
 			if(String.IsNullOrEmpty(curDir))
@@ -104,6 +101,7 @@ namespace Daldevel.TcpSpy.Forms
             // them.
             Options.XmlIndentation = (int)this.nudXmlIndent.Value;
             Options.HexSize = (int)this.nudHexSize.Value;
+			DialogResult = DialogResult.OK;
 		}
 
 		private void butSelectFilename_Click(object sender, System.EventArgs e)
@@ -459,7 +457,7 @@ namespace Daldevel.TcpSpy.Forms
             // butOK
             // 
             this.butOK.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.butOK.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.butOK.DialogResult = System.Windows.Forms.DialogResult.None;
             this.butOK.Location = new System.Drawing.Point(316, 335);
             this.butOK.Name = "butOK";
             this.butOK.Size = new System.Drawing.Size(75, 23);

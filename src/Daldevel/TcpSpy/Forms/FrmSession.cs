@@ -48,7 +48,7 @@ namespace Daldevel.TcpSpy.Forms
 			txtDescription.Text = aSession.Description;
 			txtFileName.Text = aSession.FileName;
 
-			Button butOK = AddButton(this, "butOK", "OK", DialogResult.OK, 232, 164);
+			Button butOK = AddButton(this, "butOK", "OK", DialogResult.None, 232, 164);
 			butOK.Click += butOK_Click;
 			AcceptButton = butOK;
 			CancelButton = AddButton(this, "butCancel", "Cancel", DialogResult.Cancel, 314, 164);
@@ -64,13 +64,13 @@ namespace Daldevel.TcpSpy.Forms
 			if (!fPropertiesOnly && txtFileName.Text.Trim().Length == 0)
 			{
 				GuiHelper.ShowValidationMessage("Please choose the file of the session!");
-				DialogResult = DialogResult.None;
 				return;
 			}
 			fSession.Name = txtName.Text;
 			fSession.Description = txtDescription.Text;
 			if (!fPropertiesOnly)
 				fSession.FileName = txtFileName.Text.Trim();
+			DialogResult = DialogResult.OK;
 		}
 	}
 }
