@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Daldevel.TcpSpy.Business;
 using Daldevel.TcpSpy.Manager;
 using Xunit;
@@ -19,15 +20,7 @@ namespace TcpSpy.Tests
                 NetworkStream lStream = lClient.GetStream();
                 byte[] lData = Encoding.ASCII.GetBytes(aRequest);
                 lStream.Write(lData, 0, lData.Length);
-                try
-                {
-                    return new StreamReader(lStream, Encoding.ASCII).ReadToEnd();
-                }
-                catch (IOException)
-                {
-                    // The relay drops a client whose destination it cannot reach.
-                    return "";
-                }
+                return new StreamReader(lStream, Encoding.ASCII).ReadToEnd();
             }
         }
 
@@ -72,23 +65,62 @@ namespace TcpSpy.Tests
         }
 
         [Fact]
-        public void ReportsADestinationThatCannotBeReached()
+        public void RelaysTheNextClientWhileTheFirstKeepsItsConnection()
+        {
+            TestSupport.NewMonitoringSession();
+            TcpListener lDestination = new TcpListener(IPAddress.Loopback, 0);
+            lDestination.Start();
+            Core.Options.SourcePort = TestSupport.FreePort();
+            Core.Options.DestinationPort = ((IPEndPoint)lDestination.LocalEndpoint).Port;
+            ConnectionManager.Start();
+            try
+            {
+                using (new TcpClient("127.0.0.1", Core.Options.SourcePort))
+                using (new TcpClient("127.0.0.1", Core.Options.SourcePort))
+                {
+                    for (int i = 0; i < 2; i++)
+                    {
+                        Assert.True(TestSupport.WaitFor(lDestination.Pending));
+                        lDestination.AcceptSocket().Close();
+                    }
+                }
+            }
+            finally
+            {
+                ConnectionManager.Stop();
+                lDestination.Stop();
+            }
+        }
+
+        [Fact]
+        public void ReportsADestinationThatCannotBeReachedOnceItsClientIsClosed()
         {
             ProfileSession lSession = TestSupport.NewMonitoringSession();
             List<string> lMessages = new List<string>();
+            // Stands for FrmMain's message box, which waits for the user.
+            ManualResetEvent lDismissed = new ManualResetEvent(false);
+            EventHandler<WriteMessageEventArgs> lMessageBox = (s, e) => lDismissed.WaitOne(10000);
             using (TestSupport.Wire(lSession, lMessages))
             {
+                ConnectionManager.UnableToConnect += lMessageBox;
                 Core.Options.SourcePort = TestSupport.FreePort();
                 Core.Options.DestinationPort = TestSupport.FreePort();
                 ConnectionManager.Start();
                 try
                 {
-                    Assert.Equal("", Exchange(Core.Options.SourcePort, "GET / HTTP/1.1\r\n\r\n"));
+                    using (TcpClient lClient = new TcpClient("127.0.0.1", Core.Options.SourcePort))
+                    {
+                        lClient.ReceiveTimeout = 3000;
+                        Assert.Equal(0, lClient.GetStream().Read(new byte[1], 0, 1));
+                    }
+                    lDismissed.Set();
                     Assert.True(TestSupport.WaitFor(() => lMessages.Exists(m => m.StartsWith("Unable to connect to 127.0.0.1:" + Core.Options.DestinationPort))));
                     Assert.Empty(lSession.Connections);
                 }
                 finally
                 {
+                    lDismissed.Set();
+                    ConnectionManager.UnableToConnect -= lMessageBox;
                     ConnectionManager.Stop();
                 }
             }

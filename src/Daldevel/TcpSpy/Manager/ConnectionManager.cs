@@ -16,7 +16,6 @@ namespace Daldevel.TcpSpy.Manager
     {
         private static readonly List<Socket> fOpenSockets = new List<Socket>();
         private static TcpListener fListener;
-        private static Semaphore fSlots;
         private static volatile bool fReady;
 
         public static event EventHandler<WriteMessageEventArgs> LogMessage;
@@ -65,7 +64,8 @@ namespace Daldevel.TcpSpy.Manager
             try
             {
                 fListener = new TcpListener(BusinessHelper.GetIPAddress(Core.Options.SourceIP), Core.Options.SourcePort);
-                fListener.Start();
+                // MaxConnection bounds the clients waiting to be accepted, not the relays.
+                fListener.Start(Core.Options.MaxConnection);
             }
             catch (Exception ex)
             {
@@ -73,7 +73,6 @@ namespace Daldevel.TcpSpy.Manager
                 OnLogMessage(String.Format("Unable to listen on {0}:{1}: {2}", Core.Options.SourceIP, Core.Options.SourcePort, ex.Message));
                 return;
             }
-            fSlots = new Semaphore(Core.Options.MaxConnection, Core.Options.MaxConnection);
             fReady = true;
             Thread lThread = new Thread(AcceptLoop);
             lThread.IsBackground = true;
@@ -99,12 +98,8 @@ namespace Daldevel.TcpSpy.Manager
         private static void AcceptLoop(object aListener)
         {
             TcpListener lListener = (TcpListener)aListener;
-            Semaphore lSlots = fSlots;
             while (fReady && lListener == fListener)
             {
-                // At most MaxConnection relays at once: the next client waits for a free slot.
-                if (!lSlots.WaitOne(200))
-                    continue;
                 Socket lClient;
                 try
                 {
@@ -112,10 +107,9 @@ namespace Daldevel.TcpSpy.Manager
                 }
                 catch (Exception)
                 {
-                    lSlots.Release();
                     return;
                 }
-                Thread lThread = new Thread(delegate() { Relay(lClient, lSlots); });
+                Thread lThread = new Thread(delegate() { Relay(lClient); });
                 lThread.IsBackground = true;
                 lThread.Start();
             }
@@ -132,7 +126,7 @@ namespace Daldevel.TcpSpy.Manager
             }
         }
 
-        private static void Relay(Socket aClient, Semaphore aSlots)
+        private static void Relay(Socket aClient)
         {
             string lSource = aClient.RemoteEndPoint.ToString();
             Socket lServer = null;
@@ -147,6 +141,10 @@ namespace Daldevel.TcpSpy.Manager
                 catch (Exception ex)
                 {
                     string lMessage = String.Format("Unable to connect to {0}:{1} ({2})", Core.Options.DestinationIP, Core.Options.DestinationPort, ex.Message);
+                    // The client is let go before the message is handed on, since its handler
+                    // may wait for the user.
+                    aClient.Close();
+                    lServer.Close();
                     EventHandler<WriteMessageEventArgs> lHandler = UnableToConnect;
                     if (lHandler != null)
                         lHandler(null, new WriteMessageEventArgs(lMessage));
@@ -179,7 +177,6 @@ namespace Daldevel.TcpSpy.Manager
                     Track(lServer, false);
                     lServer.Close();
                 }
-                aSlots.Release();
             }
         }
 
