@@ -67,10 +67,15 @@ static class Program
 						dialog.BindPort = 8080;
 						dialog.MaxMessageCount = viewer.MaxMessages;
 						dialog.MaxContentLength = HttpMessageBody.MaxBodySize;
+						dialog.ChainedProxyScript = "";
+						dialog.ChainedProxyPlainAddress = "";
+						dialog.ChainedProxyBypass = "";
 						if (dialog.ShowDialog(form) == DialogResult.OK)
 						{
 							viewer.MaxMessages = dialog.MaxMessageCount;
 							HttpMessageBody.MaxBodySize = dialog.MaxContentLength;
+							using (Options options = new Options())
+								viewer.SaveOptions(options);
 							Console.WriteLine("Preferences: port {0}, proxy {1}, {2} messages, {3} bytes", dialog.BindPort, dialog.ChainedProxyType, dialog.MaxMessageCount, dialog.MaxContentLength);
 						}
 					}
