@@ -348,6 +348,19 @@ namespace Daldevel.TcpSpy.Forms
                 {
 					FreInspectors.RefreshCount();
 				}
+				RefreshGridOnTimer();
+			}
+		}
+
+		/// <summary>
+		/// In Timer mode the grid hears of no list change, so what arrived waits for the next
+		/// tick's refresh.
+		/// </summary>
+		private void RefreshGridOnTimer()
+		{
+			if (Core.Options.RefreshMode == RefreshMode.Timer)
+			{
+				FreInspectors.RefreshGrid();
 			}
 		}
 
@@ -361,6 +374,7 @@ namespace Daldevel.TcpSpy.Forms
 			                         			{
 			                         				FreInspectors.ScrollToEnd();
 			                         			}
+			                         			RefreshGridOnTimer();
 			                         		}
 			                         	}));
 		}
@@ -372,6 +386,7 @@ namespace Daldevel.TcpSpy.Forms
 			                         		lock (fLock)
 			                         		{
 			                         			Core.MonitoringSession.ConnectionStatusChanged(e);
+			                         			RefreshGridOnTimer();
 			                         		}
 			                         	}));
 		}

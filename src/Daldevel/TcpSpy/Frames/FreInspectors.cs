@@ -927,7 +927,7 @@ namespace Daldevel.TcpSpy.Frames
             InspectorConnectionView = InspectorConnection.DetailledRequest;
         }
 
-        private void RefreshGrid()
+        public void RefreshGrid()
         {
             RefreshGrid(false);
         }
