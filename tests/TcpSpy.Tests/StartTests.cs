@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
@@ -48,10 +47,7 @@ namespace TcpSpy.Tests
 
         private static void Call(FrmMain aForm, string aMethod, params object[] aArguments)
         {
-            typeof(FrmMain).GetMethods(BindingFlags.NonPublic | BindingFlags.Instance)
-                .Single(m => m.Name == aMethod && m.GetParameters().Length == aArguments.Length
-                    && m.GetParameters().All(p => aArguments[p.Position] == null || p.ParameterType.IsInstanceOfType(aArguments[p.Position])))
-                .Invoke(aForm, aArguments);
+            typeof(FrmMain).InvokeMember(aMethod, BindingFlags.InvokeMethod | BindingFlags.NonPublic | BindingFlags.Instance, null, aForm, aArguments);
         }
 
         [Fact]

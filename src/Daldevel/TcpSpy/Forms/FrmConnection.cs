@@ -76,14 +76,7 @@ namespace Daldevel.TcpSpy.Forms
 			cbLogType = AddComboBox(gbData, "Log to:", 48, "Memory", "File", "Both");
 			txtOutputFileName = AddTextBox(gbData, "txtOutputFileName", "Log file:", 76, 0);
 			txtOutputFileName.Width = 250;
-			Button butBrowse = AddButton(gbData, "butBrowse", "...", DialogResult.None, 370, 74);
-			butBrowse.Width = 30;
-			butBrowse.Click += delegate
-			{
-				string lFileName = GuiHelper.SaveFile("Log (*.log)|*.log|All files (*.*)|*.*", txtOutputFileName.Text);
-				if (!String.IsNullOrEmpty(lFileName))
-					txtOutputFileName.Text = lFileName;
-			};
+			AddBrowseButton(gbData, txtOutputFileName, "Log (*.log)|*.log|All files (*.*)|*.*", 370, 74);
 			chkStartImmediatly = new CheckBox();
 			chkStartImmediatly.Text = "Start the spy now";
 			chkStartImmediatly.Location = new Point(10, 108);

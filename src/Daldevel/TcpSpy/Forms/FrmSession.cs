@@ -32,14 +32,7 @@ namespace Daldevel.TcpSpy.Forms
 			txtDescription.Multiline = true;
 			txtDescription.Height = 60;
 			txtFileName = AddTextBox(this, "txtFileName", "File:", 12, 110, 116, 240);
-			Button butBrowse = AddButton(this, "butBrowse", "...", DialogResult.None, 358, 115);
-			butBrowse.Width = 30;
-			butBrowse.Click += delegate
-			{
-				string lFileName = GuiHelper.SaveFile("Session (*.xml)|*.xml|All files (*.*)|*.*", txtFileName.Text);
-				if (!String.IsNullOrEmpty(lFileName))
-					txtFileName.Text = lFileName;
-			};
+			Button butBrowse = AddBrowseButton(this, txtFileName, "Session (*.xml)|*.xml|All files (*.*)|*.*", 358, 115);
 			txtFileName.Enabled = butBrowse.Enabled = !aPropertiesOnly;
 
 			// The name shown ends with " *" while the session is modified; that mark is no part of it.

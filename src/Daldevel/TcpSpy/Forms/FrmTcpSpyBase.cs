@@ -1,6 +1,8 @@
+using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using Daldevel.TcpSpy.Helpers;
 using Daldevel.Utils;
 
 namespace Daldevel.TcpSpy.Forms
@@ -54,6 +56,23 @@ namespace Daldevel.TcpSpy.Forms
 			lButton.DialogResult = aResult;
 			lButton.Location = new Point(aLeft, aTop);
 			aParent.Controls.Add(lButton);
+			return lButton;
+		}
+
+		/// <summary>
+		/// A "..." button that asks for a file to save and puts the name chosen in the text box;
+		/// cancelling keeps the text.
+		/// </summary>
+		protected static Button AddBrowseButton(Control aParent, TextBox aText, string aFilter, int aLeft, int aTop)
+		{
+			Button lButton = AddButton(aParent, "butBrowse", "...", DialogResult.None, aLeft, aTop);
+			lButton.Width = 30;
+			lButton.Click += delegate
+			{
+				string lFileName = GuiHelper.SaveFile(aFilter, aText.Text);
+				if (!String.IsNullOrEmpty(lFileName))
+					aText.Text = lFileName;
+			};
 			return lButton;
 		}
 
