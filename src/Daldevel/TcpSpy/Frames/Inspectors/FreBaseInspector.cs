@@ -13,6 +13,8 @@ namespace Daldevel.TcpSpy.Frames.Inspectors
     /// </summary>
     public class FreBaseInspector : FreBase
     {
+        protected const string DATA_NOT_AVAILABLE = "Data not available, check your options";
+
         private ConnectionView fConnectionView;
 
         protected ConnectionView ConnectionView

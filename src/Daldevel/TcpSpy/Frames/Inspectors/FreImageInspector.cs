@@ -52,7 +52,7 @@ namespace Daldevel.TcpSpy.Frames.Inspectors
                 return;
             if (aConnectionView.KeepData != KeepData.All)
             {
-                lblMessage.Text = "Data not available, check your options";
+                lblMessage.Text = DATA_NOT_AVAILABLE;
                 return;
             }
             aConnectionView.Analyse();

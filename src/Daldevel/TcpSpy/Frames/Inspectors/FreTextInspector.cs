@@ -11,8 +11,6 @@ namespace Daldevel.TcpSpy.Frames.Inspectors
     /// </summary>
     public abstract class FreTextInspector : FreBaseInspector
     {
-        protected const string DATA_NOT_AVAILABLE = "Data not available, check your options";
-
         private TextBoxBase fText;
         private ContextMenuStrip cmInspector;
         private ToolStripMenuItem mnuWordWrap;
