@@ -177,9 +177,8 @@ namespace Daldevel.Utils
             {
                 DataColumn aPropertyColumn = aDataTable.Columns[aPropertyInfo.Name];
 
-                // The loop stops at the first property with no matching column, so properties
-                // after it in GetProperties order are not copied even if they have columns.
-                if (aPropertyColumn == null) { return; }
+                // A property with no matching column is skipped.
+                if (aPropertyColumn == null) { continue; }
 
                 object aValue = aPropertyInfo.GetValue(aObject, null);
 

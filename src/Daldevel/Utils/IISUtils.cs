@@ -47,13 +47,14 @@ namespace Daldevel.Utils
 					throw new ArgumentException(String.Format("aRootFolder or aVirtualDirectoryName are not supplied"));
 				}
 				
-				DirectoryEntry DE = new DirectoryEntry(aRootFolder);
-				DE.RefreshCache();
-				// Find throws when no child matches, so a missing directory reaches the catch and
-				// never returns null.
-				DirectoryEntry VD = DE.Children.Find(aVirtualDirectoryName, DE.SchemaClassName);
-				
-				return (VD != null);
+				using (DirectoryEntry DE = new DirectoryEntry(aRootFolder))
+				{
+					DE.RefreshCache();
+					// Find throws when no child matches, so a missing directory reaches the catch and
+					// never returns null.
+					using (DirectoryEntry VD = DE.Children.Find(aVirtualDirectoryName, DE.SchemaClassName))
+						return (VD != null);
+				}
 			}
 			catch
 			{
@@ -252,6 +253,7 @@ namespace Daldevel.Utils
 			LoL += "/n UNCPassword: "  + VD.Properties["UNCPassword"].Value;
 			LoL += "/n UNCUserName: "  + VD.Properties["UNCUserName"].Value;
 			LoL += "/n UploadReadAheadSize: "  + VD.Properties["UploadReadAheadSize"].Value;
+			VD.Dispose();
 			return LoL;	
 		}
 		
@@ -285,22 +287,29 @@ namespace Daldevel.Utils
 		}
 
 		/// <summary>
-		/// Returns false for a null entry or a property the entry does not contain. On success the
-		/// entry is committed, refreshed and then closed.
+		/// Returns false for a null entry or a property that the entry neither holds nor may hold
+		/// (an optional property of its schema class that was never set may be written). On
+		/// success the entry is committed and refreshed; it is closed on every path.
 		/// </summary>
 		public static bool SetVirtualDirectoryProperty(DirectoryEntry aVirtualDirectory, string aPropertyName, object aValue)
 		{
 			if (aVirtualDirectory == null) { return false; }
-			if (aVirtualDirectory.Properties.Contains(aPropertyName))
+			try
 			{
-				aVirtualDirectory.Properties[aPropertyName].Value = aValue;
-				aVirtualDirectory.CommitChanges();
-				aVirtualDirectory.RefreshCache();
-				aVirtualDirectory.Close();
-				return true;
-			}
+				if (aVirtualDirectory.Properties.Contains(aPropertyName) || aVirtualDirectory.SchemaEntry.Properties["OptionalProperties"].Contains(aPropertyName))
+				{
+					aVirtualDirectory.Properties[aPropertyName].Value = aValue;
+					aVirtualDirectory.CommitChanges();
+					aVirtualDirectory.RefreshCache();
+					return true;
+				}
 
-			return false;
+				return false;
+			}
+			finally
+			{
+				aVirtualDirectory.Close();
+			}
 		}
 		
 		/// <summary>

@@ -8,8 +8,7 @@ namespace Daldevel.Utils
 	public static class ImageUtils
 	{
 		/// <summary>
-		/// Icon.FromHandle does not take ownership of the shell's icon handle, so disposing the
-		/// returned Icon does not release it.
+		/// The returned Icon is a copy that owns its handle; the shell's icon handle is destroyed.
 		/// </summary>
 		public static Icon GetIcon(string aPath, bool aSelected, bool aSmall)
 		{
@@ -29,7 +28,9 @@ namespace Daldevel.Utils
 
 			WinAPI.SHGetFileInfo(aPath, 0, out _shinfo, (uint) Marshal.SizeOf(_shinfo), Flags);
 
-			return Icon.FromHandle(_shinfo.hIcon);
+			Icon _icon = (Icon)Icon.FromHandle(_shinfo.hIcon).Clone();
+			WinAPI.DestroyIcon(_shinfo.hIcon);
+			return _icon;
 		}
 
 		public static Bitmap IconToBitmap(Icon aIcon)
@@ -42,9 +43,10 @@ namespace Daldevel.Utils
 			// Bitmap matches the icon size, and the icon is drawn at the origin.
 			Bitmap ReturnBitmap = new Bitmap(aIcon.Size.Width, aIcon.Size.Height);
 
-			Graphics g = Graphics.FromImage(ReturnBitmap);
-
-			g.DrawIcon(aIcon, 0, 0);
+			using (Graphics g = Graphics.FromImage(ReturnBitmap))
+			{
+				g.DrawIcon(aIcon, 0, 0);
+			}
 			
 			return ReturnBitmap;
 		}
@@ -56,9 +58,13 @@ namespace Daldevel.Utils
 				IntPtr[] Large = new IntPtr[1];
 				IntPtr[] small = new IntPtr[1];
 			
-				// Both sizes are extracted on every read, and only the small icon is returned.
+				// Both sizes are extracted on every read, and only a copy of the small icon is
+				// returned; both extracted handles are destroyed.
 				WinAPI.ExtractIconEx(Environment.SystemDirectory + @"\shell32.dll", 34, Large, small, 1);
-				return Icon.FromHandle(small[0]);
+				WinAPI.DestroyIcon(Large[0]);
+				Icon _icon = (Icon)Icon.FromHandle(small[0]).Clone();
+				WinAPI.DestroyIcon(small[0]);
+				return _icon;
 			}
 		}
 	}

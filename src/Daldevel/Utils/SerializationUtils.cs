@@ -136,8 +136,8 @@ namespace Daldevel.Utils
             using( MemoryStream lMemoryStream = new MemoryStream() )
             {
                 lSerializer.Serialize( lMemoryStream, aValue, lNamespaces );
-                // XmlSerializer writes UTF-8 with a byte order mark to the stream, and GetString
-                // keeps it as a leading character in the returned text.
+                // XmlSerializer writes UTF-8 without a byte order mark to a stream, so the text
+                // starts with the XML declaration.
                 return Encoding.UTF8.GetString(lMemoryStream.ToArray());
             }
         }

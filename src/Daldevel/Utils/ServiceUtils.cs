@@ -25,8 +25,8 @@ namespace Daldevel.Utils
 		{
 			try
 			{
-				ServiceController SC = new ServiceController(aName);
-				return (SC.Status == ServiceControllerStatus.Running);
+				using (ServiceController SC = new ServiceController(aName))
+					return (SC.Status == ServiceControllerStatus.Running);
 			}
 			catch
 			{
@@ -38,9 +38,9 @@ namespace Daldevel.Utils
 		{
 			try
 			{
-				ServiceController SC = new ServiceController(aName);
-				// DisplayName throws for an unknown service, which the catch turns into false.
-				return !String.IsNullOrEmpty(SC.DisplayName);
+				using (ServiceController SC = new ServiceController(aName))
+					// DisplayName throws for an unknown service, which the catch turns into false.
+					return !String.IsNullOrEmpty(SC.DisplayName);
 			}
 			catch
 			{
@@ -86,10 +86,10 @@ namespace Daldevel.Utils
 		{
 			try
 			{
-				ServiceController SC = new ServiceController(aName);
-				// Start does not wait for the Running state, so true only means the request was
-				// accepted.
-				SC.Start();
+				using (ServiceController SC = new ServiceController(aName))
+					// Start does not wait for the Running state, so true only means the request was
+					// accepted.
+					SC.Start();
 				return true;
 			}
 			catch
@@ -102,8 +102,8 @@ namespace Daldevel.Utils
 		{
 			try
 			{
-				ServiceController SC = new ServiceController(aName);
-				SC.Stop();
+				using (ServiceController SC = new ServiceController(aName))
+					SC.Stop();
 				return true;
 			}
 			catch

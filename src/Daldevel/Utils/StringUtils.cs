@@ -42,7 +42,8 @@ namespace Daldevel.Utils
 
         public static string QuoteDBString(string aStr)
         {
-            return QuoteString(aStr, "'");
+            // An embedded quote is doubled, so the text stays one SQL literal.
+            return QuoteString(aStr?.Replace("'", "''"), "'");
         }
 
         /// <summary>

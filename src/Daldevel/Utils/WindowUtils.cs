@@ -87,9 +87,9 @@ namespace Daldevel.Utils
 
             if (handle != IntPtr.Zero)
             {
-                // The handle is copied so the returned Icon does not hold the window's own icon
-                // handle.
-                return Icon.FromHandle(WinAPI.CopyIcon(handle));
+                // The clone owns a copy of the icon, which its Dispose destroys; the window's own
+                // icon handle is left alone.
+                return (Icon)Icon.FromHandle(handle).Clone();
             }
 
             return null;
