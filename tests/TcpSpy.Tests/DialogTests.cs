@@ -51,6 +51,35 @@ namespace TcpSpy.Tests
         }
     
         [Fact]
+        public void OptionsDialogRefusesAnEmptyLogFile()
+        {
+            TestSupport.NewMonitoringSession();
+            string lLogFile = Core.Options.OutputFileName;
+            using (FrmOption lForm = new FrmOption())
+            using (Timer lTimer = new Timer())
+            {
+                List<string> lMessages = null;
+                lTimer.Interval = 200;
+                lTimer.Tick += delegate
+                {
+                    lTimer.Stop();
+                    if (lMessages == null)
+                    {
+                        TestSupport.Find<TextBox>(lForm, "txtOutputFileName").Text = "";
+                        lMessages = TestSupport.CloseMessageBoxes(TestSupport.Find<Button>(lForm, "butOK").PerformClick);
+                        lTimer.Start();
+                        return;
+                    }
+                    lForm.Close();
+                };
+                lTimer.Start();
+                Assert.Equal(DialogResult.Cancel, lForm.ShowDialog());
+                Assert.Single(lMessages);
+                Assert.Equal(lLogFile, Core.Options.OutputFileName);
+            }
+        }
+
+        [Fact]
         public void SaveAsAsksForTheFileOfTheSession()
         {
             ProfileSession lSession = new ProfileSession("capture");

@@ -88,6 +88,12 @@ namespace TcpSpy.Tests
             Assert.Equal(2, lFirst.WebContentInfoList.Single(s => s.StatName == "text/plain").CallCount);
             Assert.Equal(1, lFirst.WebContentInfoList.Single(s => s.StatName == "text/xml").CallCount);
 
+            // A call with no bytes sent is the minimum, not a mark for "unset".
+            StatInfo lMinimum = new StatInfo("min");
+            lMinimum.AddCall(new ConnectionView { BytesSent = 0 });
+            lMinimum.AddCall(new ConnectionView { BytesSent = 5 });
+            Assert.Equal(0, lMinimum.MinBytesSent);
+
             CompareInfo lCompare = CompareInfo.Compare(lFirst.WebUrlInfoList, lSecond.WebUrlInfoList).Single(c => c.StatName == "/a");
             Assert.Equal(-1, lCompare.CallDiff);
             Assert.Equal(-50.0, lCompare.CallDiffPercent);
@@ -97,6 +103,41 @@ namespace TcpSpy.Tests
             CompareSummaryInfo lConnections = CompareSummaryInfo.Compare(lFirst, lSecond)[0];
             Assert.Equal(3, lConnections.Value1);
             Assert.Equal(-2, lConnections.Difference);
+        }
+
+        [Fact]
+        public void AContinuedRequestKeepsItsBodyFinalStatusAndFinalCounts()
+        {
+            ProfileSession lSession = TestSupport.NewMonitoringSession();
+            Guid lId = Guid.NewGuid();
+            DateTime lStart = DateTime.Now;
+            Func<string, byte[]> lBytes = s => System.Text.Encoding.ASCII.GetBytes(s);
+            string lSource = "127.0.0.1:5000";
+            lSession.ConnectionOpenned(new ConnectionStatusEventArgs(lSource, lId, Guid.Empty, 0, 0, lStart, lStart));
+            lSession.ConnectionStatusChanged(new ReceivedDataEventArgs(lSource, lId, 60, 0, lStart, lBytes("POST /cart HTTP/1.1\r\nExpect: 100-continue\r\nContent-Length: 7\r\n\r\n")));
+            lSession.ConnectionStatusChanged(new SentDataEventArgs(lSource, lId, 60, 25, lStart, lBytes("HTTP/1.1 100 Continue\r\n\r\n")));
+            lSession.ConnectionStatusChanged(new ReceivedDataEventArgs(lSource, lId, 67, 25, lStart, lBytes("item=42")));
+            // The response comes in two chunks.
+            lSession.ConnectionStatusChanged(new SentDataEventArgs(lSource, lId, 67, 90, lStart, lBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 6\r\n\r\n")));
+            lSession.ConnectionStatusChanged(new SentDataEventArgs(lSource, lId, 67, 96, lStart, lBytes("Added.")));
+            ConnectionView lConnection = lSession.ConnectionClosed(new ConnectionStatusEventArgs(lSource, lId, Guid.Empty, 1000, 2000, lStart, DateTime.Now));
+
+            ConnectionView lRequest = lSession.Requests.Single();
+            lRequest.Analyse();
+            Assert.Equal("item=42", System.Text.Encoding.ASCII.GetString(lRequest.Received));
+            Assert.Equal(200, lRequest.HttpCode);
+            Assert.Equal(1, lSession.WebContentInfoList.Single(s => s.StatName == "text/plain").CallCount);
+            Assert.Equal(1000, lSession.SessionReceivedBytes);
+            Assert.Equal(2000, lSession.SessionSentBytes);
+            lSession.ExcludeConnectionView(lConnection);
+            Assert.Equal(0, lSession.SessionReceivedBytes);
+            Assert.Equal(0, lSession.SessionSentBytes);
+
+            // A reply that starts with the interim block has the final status of the block after it.
+            HttpHeader lReply = new HttpHeader();
+            lReply.Value = HttpHeader.ExtractHeader(lBytes("HTTP/1.1 100 Continue\r\n\r\nHTTP/1.1 404 Not Found\r\nContent-Type: text/html\r\n\r\n<p/>"));
+            Assert.Equal(404, lReply.HttpCode);
+            Assert.Equal("text/html", lReply.ContentType);
         }
 
         [Fact]

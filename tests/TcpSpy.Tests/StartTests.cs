@@ -72,6 +72,17 @@ namespace TcpSpy.Tests
                 Application.DoEvents();
                 Assert.Equal(1, lTabs.TabCount);
                 Assert.Same(Core.MonitoringSession, lForm.CurrentSession);
+
+                // A modified session whose Save As is cancelled stays open and modified.
+                ProfileSession lUnsaved = new ProfileSession("unsaved");
+                Call(lForm, "LoadSession", lUnsaved);
+                lUnsaved.Modified = true;
+                Assert.Single(TestSupport.CloseForms(f => f is FrmSession, () => Call(lForm, "CloseSession", lUnsaved)));
+                Assert.Equal(2, lTabs.TabCount);
+                Assert.True(lUnsaved.Modified);
+                lUnsaved.Modified = false;
+                Call(lForm, "CloseSession", lUnsaved);
+                Assert.Equal(1, lTabs.TabCount);
             });
         }
 

@@ -84,6 +84,37 @@ namespace TcpSpy.Tests
         }
     
         [Fact]
+        public void AChallengeToARequestWithoutCredentialsClosesTheServerConnection()
+        {
+            ProfileSession lSession = TestSupport.NewMonitoringSession();
+            TcpListener lServer = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            lServer.Start();
+            bool lClosed = false;
+            new System.Threading.Thread(() =>
+            {
+                using (Socket lSocket = lServer.AcceptSocket())
+                {
+                    lSocket.ReceiveTimeout = 10000;
+                    byte[] lBuffer = new byte[1000];
+                    lSocket.Receive(lBuffer);
+                    lSocket.Send(Encoding.ASCII.GetBytes("HTTP/1.1 401 Unauthorized\r\nWWW-Authenticate: NTLM\r\nContent-Length: 0\r\n\r\n"));
+                    try { lClosed = lSocket.Receive(lBuffer) == 0; }
+                    catch (SocketException) { }
+                }
+            }) { IsBackground = true }.Start();
+            using (TestSupport.Wire(lSession, new List<string>()))
+            using (HttpSniffer lSniffer = new HttpSniffer())
+            {
+                Core.Options.WebListenPort = TestSupport.FreePort();
+                lSniffer.Start();
+                string lHost = "127.0.0.1:" + ((System.Net.IPEndPoint)lServer.LocalEndpoint).Port;
+                Assert.StartsWith("HTTP/1.1 401", ThroughProxy("GET http://" + lHost + "/secret HTTP/1.1\r\nHost: " + lHost + "\r\n\r\n"));
+                Assert.True(TestSupport.WaitFor(() => lClosed));
+            }
+            lServer.Stop();
+        }
+
+        [Fact]
         public void TunnelsAConnectRequest()
         {
             ProfileSession lSession = TestSupport.NewMonitoringSession();

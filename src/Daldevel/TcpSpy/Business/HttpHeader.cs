@@ -278,6 +278,10 @@ namespace Daldevel.TcpSpy.Business
                 else if (line.StartsWith("SoapAction:", StringComparison.InvariantCultureIgnoreCase)) {
                     WebMethodName = line.ExtractSoapAction();
                 }
+                else if (HttpType == HttpType.Response && line.StartsWith("HTTP/1.1", StringComparison.InvariantCultureIgnoreCase)) {
+                    // The final status line that follows an interim 100 Continue block.
+                    HttpCode = ExtractCode(line.Substring(8));
+                }
             }    
     }
 
@@ -296,8 +300,9 @@ namespace Daldevel.TcpSpy.Business
             if (indexEoh > 0) {
                 res = datastr.Substring(0, indexEoh) + "\r\n\r\n";
                 datastr = datastr.Substring(indexEoh + 4);
-                // 100 / continue (on some webservers?)
-                if (datastr.StartsWith("HTTP/1.1 100 Continue")) {
+                // An interim 100 Continue block after a request header, or before the final
+                // response header, makes one header with the block next to it.
+                if (datastr.StartsWith("HTTP/1.1 100 Continue") || res.StartsWith("HTTP/1.1 100 Continue")) {
                     indexEoh = datastr.IndexOf("\r\n\r\n");
                     if (indexEoh > 0) {
                         res = res + datastr.Substring(0, indexEoh) + "\r\n\r\n";

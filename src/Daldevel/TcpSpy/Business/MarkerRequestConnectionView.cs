@@ -12,7 +12,7 @@ namespace Daldevel.TcpSpy.Business
             : base()
         {
             StartTime = DateTime.Now;
-            EndTime = DateTime.Now;
+            EndTime = StartTime;
         }
     }
 }

@@ -454,21 +454,21 @@ namespace Daldevel.TcpSpy.Business
                     TrimConnections(Requests, Core.Options.RefreshMaxCount);
             }
 
-            IncludeConnectionView(lConnectionView);
-            ActiveConnections.Remove(lConnectionView);
-
-            if (Core.Options.RefreshMode == RefreshMode.Count && Connections.Count > Core.Options.RefreshMaxCount)
-                TrimConnections(Connections, Core.Options.RefreshMaxCount);            
-
             // Byte counts and duration are overwritten only when the event has no request ID. This
-            // happens after IncludeConnectionView, so the session totals keep the values from
-            // before the overwrite.
+            // happens before IncludeConnectionView, so the session totals get the final values.
             if (e.RequestID == Guid.Empty)
             {
                 lConnectionView.BytesReceived = e.ByteReceived;
                 lConnectionView.BytesSent = e.ByteSent;
                 lConnectionView.Duration = CalculateDuration(lConnectionView);                
             }
+
+            IncludeConnectionView(lConnectionView);
+            ActiveConnections.Remove(lConnectionView);
+
+            if (Core.Options.RefreshMode == RefreshMode.Count && Connections.Count > Core.Options.RefreshMaxCount)
+                TrimConnections(Connections, Core.Options.RefreshMaxCount);            
+
             return lConnectionView;
         }
                 
@@ -645,9 +645,9 @@ namespace Daldevel.TcpSpy.Business
                         lRequestConnectionView.SentHttpHeader.Value = lHeader;
                 }                    
 
-                // This runs for every sent chunk, so the content statistic gets one call added per
-                // chunk.
-                IncludeConnectionViewInWebContentInfos(lRequestConnectionView);
+                // The content statistic gets the request once, with its first sent chunk.
+                if (lRequestConnectionView.BytesSent == 0)
+                    IncludeConnectionViewInWebContentInfos(lRequestConnectionView);
                 lRequestConnectionView.Status = ConnectionStatus.Sending;
                 lRequestConnectionView.BytesSent += e.DataBytes.Length;
             }

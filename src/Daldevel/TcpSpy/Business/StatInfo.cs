@@ -11,9 +11,6 @@ namespace Daldevel.TcpSpy.Business
 
         //Cached Data
         private long fMinBytesReceived;
-        /// <summary>
-        /// A minimum of 0 means "not yet set". SetMinMax then takes the next value as the start.
-        /// </summary>
         private long fMinBytesSent;
         private long fMinDuration;
 
@@ -52,19 +49,19 @@ namespace Daldevel.TcpSpy.Business
 
         private void SetMinMax(ConnectionView aConnectionView)
         {
-            // Because 0 marks "unset", a real 0 is replaced by the next value. Example: durations
-            // 0, 5, 3 give a minimum of 3, not 0.
-            if (fMinBytesReceived == 0)
+            // The first call counted sets the minima. Example: durations 0, 5, 3 give a minimum
+            // of 0.
+            if (fCallCount == 0)
                 fMinBytesReceived = aConnectionView.BytesReceived;
             else
                 fMinBytesReceived = Math.Min(aConnectionView.BytesReceived, fMinBytesReceived);
 
-            if (fMinBytesSent == 0)
+            if (fCallCount == 0)
                 fMinBytesSent = aConnectionView.BytesSent;
             else
                 fMinBytesSent = Math.Min(aConnectionView.BytesSent, fMinBytesSent);
 
-            if (fMinDuration == 0)
+            if (fCallCount == 0)
                 fMinDuration = aConnectionView.Duration;
             else
                 fMinDuration = Math.Min(aConnectionView.Duration, fMinDuration);
@@ -103,7 +100,6 @@ namespace Daldevel.TcpSpy.Business
 
             //Reset
             fCallCount = 0;
-            // Minima go back to 0, the "unset" mark SetMinMax relies on.
             fMinBytesReceived = 0;
             fMinBytesSent = 0;
             fMinDuration = 0;

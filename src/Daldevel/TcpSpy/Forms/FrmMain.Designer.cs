@@ -443,7 +443,7 @@ namespace Daldevel.TcpSpy.Forms
 			this.mnuStop.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
 			this.mnuStop.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.mnuStop.Name = "mnuStop";
-			this.mnuStop.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.S)));
+			this.mnuStop.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.T)));
 			this.mnuStop.Size = new System.Drawing.Size(223, 22);
 			this.mnuStop.Text = "Stop";
 			this.mnuStop.Click += new System.EventHandler(this.mnuStop_Click);

@@ -70,10 +70,12 @@ namespace Daldevel.TcpSpy.Forms
 		/// first.
 		/// </summary>
 		private static Version fNewVersion;
+		private static Exception fUpdateError;
 
 		private static void CheckForUpdate()
 		{
 			fNewVersion = null;
+			fUpdateError = null;
 			try
 			{
 				using (new WaitCursor())
@@ -82,20 +84,26 @@ namespace Daldevel.TcpSpy.Forms
 				}
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				fUpdateError = ex;
 			}
 		}
 
 		/// <summary>
-		/// fNewVersion null means no newer version, or a failed check, since CheckForUpdate
-		/// swallows every exception. At startup (aSilent true) that case shows nothing.
+		/// fNewVersion null means no newer version, or a failed check, kept in fUpdateError. At
+		/// startup (aSilent true) neither case shows anything.
 		/// </summary>
 		private static void AfterCheckForUpdate(Boolean aSilent)
 		{
 			if (fNewVersion == null)
 			{
-				if (!aSilent)
+				if (!aSilent && fUpdateError != null)
+				{
+					MessageBox.Show("Unable to check for a new version: " + fUpdateError.Message, Consts.DEFAULT_FORM_TITLE, MessageBoxButtons.OK,
+					                MessageBoxIcon.Error);
+				}
+				else if (!aSilent)
 				{
 					MessageBox.Show("Your current version is up to date!", Consts.DEFAULT_FORM_TITLE, MessageBoxButtons.OK,
 					                MessageBoxIcon.Asterisk);
@@ -132,9 +140,10 @@ namespace Daldevel.TcpSpy.Forms
 			{
 				return;
 			}
-			if (aProfileSession.Modified)
+			// A modified session whose saving is cancelled stays open.
+			if (aProfileSession.Modified && !SaveSession(aProfileSession))
 			{
-				SaveSession(aProfileSession);
+				return;
 			}			
 			Core.CloseSession(aProfileSession);
 			TabPage _mySession = null;
@@ -173,7 +182,8 @@ namespace Daldevel.TcpSpy.Forms
 
 			if (Core.ServerState != ServerState.Stopped)
 			{
-				butStop.PerformClick();
+				// Called directly: the Stop button is disabled while the spy is paused.
+				mnuStop_Click(null, null);
 			}
 		}
 
@@ -525,7 +535,8 @@ namespace Daldevel.TcpSpy.Forms
 		{
 			if (Core.ServerState != ServerState.Stopped)
 			{
-				butStop.PerformClick();
+				// Called directly: the Stop button is disabled while the spy is paused.
+				mnuStop_Click(null, null);
 			}
 
 			Close();
@@ -878,12 +889,13 @@ namespace Daldevel.TcpSpy.Forms
 		private Boolean SaveSession(ProfileSession aProfileSession)
 		{
 			// With no file name, the Save As dialog runs and then calls back into SaveSession. The
-			// method returns false when that dialog is not confirmed.
-			aProfileSession.Modified = false;
+			// method returns false, and the session stays modified, when that dialog is not
+			// confirmed.
 			if (String.IsNullOrEmpty(aProfileSession.FileName))
 			{
 				return SaveSessionAs(aProfileSession);
 			}
+			aProfileSession.Modified = false;
 			SerializationUtils.SaveObjectToFile(aProfileSession.FileName, aProfileSession);
 			return true;
 		}
@@ -1149,7 +1161,7 @@ namespace Daldevel.TcpSpy.Forms
 		{
 			// The border is drawn at one pixel less than the size because GDI+ outlines span width
 			// + 1 pixels; this keeps the right and bottom edges visible.
-			e.Graphics.DrawRectangle(new Pen(Color.DarkGray), new Rectangle(0, 0, (sender as Panel).Width - 1, (sender as Panel).Height - 1));
+			e.Graphics.DrawRectangle(Pens.DarkGray, new Rectangle(0, 0, (sender as Panel).Width - 1, (sender as Panel).Height - 1));
 		}
 
 		private void PanelRefresh_Resize(object sender, EventArgs e)
@@ -1161,9 +1173,9 @@ namespace Daldevel.TcpSpy.Forms
 		{
 			Color _lightColor = Color.FromArgb(221, 236, 254);
 			Color _darkColor = Color.FromArgb(129, 169, 226);
-			LinearGradientBrush _brush = new LinearGradientBrush(pnlExplorerBar.ClientRectangle, _lightColor, _darkColor, 45, true);
-			e.Graphics.FillRectangle(_brush, pnlExplorerBar.ClientRectangle);
-			e.Graphics.DrawRectangle(new Pen(Color.DarkGray), new Rectangle(0, 0, (sender as Panel).Width - 1, (sender as Panel).Height - 1));
+			using (LinearGradientBrush _brush = new LinearGradientBrush(pnlExplorerBar.ClientRectangle, _lightColor, _darkColor, 45, true))
+				e.Graphics.FillRectangle(_brush, pnlExplorerBar.ClientRectangle);
+			e.Graphics.DrawRectangle(Pens.DarkGray, new Rectangle(0, 0, (sender as Panel).Width - 1, (sender as Panel).Height - 1));
 		}
 
 		#endregion

@@ -76,7 +76,7 @@ namespace Daldevel.TcpSpy.Forms
 
 		private void butOK_Click(object sender, System.EventArgs e)
 		{
-			string curDir = System.IO.Path.GetDirectoryName(this.txtOutputFileName.Text);
+			string curDir = String.IsNullOrEmpty(this.txtOutputFileName.Text) ? "" : System.IO.Path.GetDirectoryName(this.txtOutputFileName.Text);
 			if(String.IsNullOrEmpty(this.txtOutputFileName.Text) || (!String.IsNullOrEmpty(curDir) && !System.IO.Directory.Exists(curDir)))
 			{
                 GuiHelper.ShowValidationMessage("Invalid log filename directory!");

@@ -168,14 +168,18 @@ namespace Daldevel.TcpSpy.Frames.Inspectors
                 // gzip
                 if (aConnectionView.DataHttpCompression == HttpCompressionMode.GZip)
                 {
-                    this.txtSent.Text = BusinessHelper.GzipDecompressAsString(aConnectionView.Sent);
-                    CalculateRatio(this.txtSent.Text.Length, aConnectionView.Sent.Length);
+                    string lText = BusinessHelper.GzipDecompressAsString(aConnectionView.Sent);
+                    this.txtSent.Text = lText;
+                    // The text box may change the line ends, so the bytes come from the decoded text.
+                    CalculateRatio(Options.CurrentEncoding.GetByteCount(lText), aConnectionView.Sent.Length);
                 }
                 // deflate
                 else if (aConnectionView.DataHttpCompression == HttpCompressionMode.Deflate)
                 {
-                    this.txtSent.Text = BusinessHelper.DeflateDecompressAsString(aConnectionView.Sent);
-                    CalculateRatio(this.txtSent.Text.Length, aConnectionView.Sent.Length);
+                    string lText = BusinessHelper.DeflateDecompressAsString(aConnectionView.Sent);
+                    this.txtSent.Text = lText;
+                    // The text box may change the line ends, so the bytes come from the decoded text.
+                    CalculateRatio(Options.CurrentEncoding.GetByteCount(lText), aConnectionView.Sent.Length);
                 }
                 //not compressed
                 else

@@ -169,8 +169,7 @@ namespace Daldevel.TcpSpy.Manager.Web
 
         /// <summary>
         /// The end of a request that was handed on: the response is the sent data, then the
-        /// connection closes. A session finishes more than once when it aborts; only the first
-        /// counts.
+        /// connection closes. A session that finishes more than once counts only the first time.
         /// </summary>
         private void HttpSnifferSession_OnFinishSession(object sender, EventArgs e)
         {

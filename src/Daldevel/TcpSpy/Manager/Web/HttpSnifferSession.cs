@@ -298,9 +298,9 @@ namespace Daldevel.TcpSpy.Manager.Web
             get { return fState; }
             set
             {
-                // An abort finishes the session before the new state is stored, so finish
+                // The first abort finishes the session before the new state is stored, so finish
                 // listeners still see the previous state.
-                if (value == SessionStates.Aborted)
+                if (value == SessionStates.Aborted && fState != SessionStates.Aborted)
                 {
                     this.FinishSession(true);
                 }
@@ -581,9 +581,10 @@ namespace Daldevel.TcpSpy.Manager.Web
 
             try
             {
-                // FinishSession runs even after a failed send, and its own failures are swallowed
-                // so the caller still gets the send result.
-                FinishSession(false);
+                // A failed send has already finished the session through the abort; its own
+                // failures are swallowed so the caller still gets the send result.
+                if (State != SessionStates.Aborted)
+                    FinishSession(false);
             }
             catch (Exception)
             {
@@ -729,8 +730,8 @@ namespace Daldevel.TcpSpy.Manager.Web
             */
             if (!Request.ReadRequest())
             {
-                // State is set to Aborted twice, so the abort handling and finish notification run
-                // both before and after the pipes are closed.
+                // State is set to Aborted twice; only the first finishes the session, before the
+                // pipes are closed.
                 State = SessionStates.Aborted;
 
                 CloseSessionPipes();
@@ -816,6 +817,13 @@ namespace Daldevel.TcpSpy.Manager.Web
                         {
                             // Do NTLM and kill client connection
                             bResendToServer = DoNTLM(Response.Headers.HTTPResponseCode == 407);
+                            // Without a handshake to go on with, the server socket is closed.
+                            if (!bResendToServer)
+                            {
+                                if (Response.fWrapperServer.Connected)
+                                    Response.fWrapperServer.End();
+                                Response.fWrapperServer = null;
+                            }
                         }
                         else // no NTLM
                         {
