@@ -85,6 +85,38 @@ namespace TcpSpy.Tests
         }
 
         [Fact]
+        public void ReadsEachBodyToItsEndAndNoFurther()
+        {
+            // A body of declared length leaves the next message on the connection unread.
+            HttpStreamReader lReader = new HttpStreamReader(new MemoryStream(Encoding.ASCII.GetBytes(
+                "HTTP/1.1 200 OK\r\nContent-Length: 2\r\n\r\nokHTTP/1.1 204 No Content\r\n\r\n")));
+            HttpResponse lFirst = new HttpResponse();
+            lFirst.ReadHeader(lReader);
+            lFirst.StreamBody(lReader, new HttpStreamWriter(Stream.Null));
+            Assert.Equal("ok", Encoding.ASCII.GetString(lFirst.Body.GetData(false)));
+            HttpResponse lNext = new HttpResponse();
+            lNext.ReadHeader(lReader);
+            Assert.Equal(204, lNext.StatusCode);
+
+            // Without a length, a response that closes its connection is read to the end.
+            HttpResponse lClosing = Parse(new HttpResponse(), new HttpMessageList(), "HTTP/1.1 200 OK\r\nConnection: close\r\n\r\nto the end");
+            Assert.Equal("to the end", Encoding.ASCII.GetString(lClosing.Body.GetData(false)));
+        }
+
+        [Fact]
+        public void ProxySettingsOfAnotherInstanceCompareByContent()
+        {
+            InternetExplorerProxy lSettings = new InternetExplorerProxy();
+            lSettings.UsePlainProxy = true;
+            lSettings.PlainProxy["http"] = "proxy.example:8080";
+            lSettings.PlainBypass.Add("*.local");
+            Assert.True(lSettings.SettingsEqual(lSettings.Clone()));
+            InternetExplorerProxy lOther = lSettings.Clone();
+            lOther.PlainProxy["http"] = "proxy.example:3128";
+            Assert.False(lSettings.SettingsEqual(lOther));
+        }
+
+        [Fact]
         public void FiltersHighlightsAndClearsTheTrafficOfTheMainForm()
         {
             using (MainForm lForm = new MainForm())
@@ -161,9 +193,10 @@ namespace TcpSpy.Tests
 
         private class TypedPreferences : PreferencesForm
         {
-            public void Type(string aMessageCount, string aContentLength)
+            public void Type(string aMessageCount, string aContentLength, string aPort = "8080")
             {
                 PreferencesForm_Load(this, EventArgs.Empty);
+                m_PortEdit.Text = aPort;
                 m_MessageCountEdit.Text = aMessageCount;
                 m_ContentLengthEdit.Text = aContentLength;
                 OKButton_Click(this, EventArgs.Empty);
@@ -186,6 +219,14 @@ namespace TcpSpy.Tests
                 Assert.Equal(4096, lForm.MaxContentLength);
                 Assert.Equal(PROXY_SETTINGS.NO_PROXY, lForm.ChainedProxyType);
                 Assert.False(lForm.ConnectionSettingsChanged);
+
+                // An empty field or a port past 65535 is refused with a message, and nothing is kept.
+                lForm.DialogResult = System.Windows.Forms.DialogResult.None;
+                Assert.Single(TestSupport.CloseMessageBoxes(() => lForm.Type("", "1")));
+                Assert.Single(TestSupport.CloseMessageBoxes(() => lForm.Type("1", "1", "70000")));
+                Assert.Equal(System.Windows.Forms.DialogResult.None, lForm.DialogResult);
+                Assert.Equal(250, lForm.MaxMessageCount);
+                Assert.Equal(8080, lForm.BindPort);
             }
         }
     }

@@ -118,6 +118,10 @@ namespace HttpSpy.Forms
 		/// </summary>
 		protected override void OnClosing(CancelEventArgs e)
 		{
+			// A running search is cancelled, so that it reports to no closed dialog
+			if (m_SearchInProgress)
+				m_MessageSearch.CancelSearch(m_AsyncSearch);
+
 			// Give back input focus to the message content viewer
 			m_ContentViewer.Focus();
 
@@ -521,12 +525,15 @@ namespace HttpSpy.Forms
 		/// <summary>
 		/// This runs on the search's worker thread. EndSearch is called here and the result is
 		/// passed to the UI thread. Invoke blocks this thread until the UI-side handler returns.
+		/// A cancelled search gives no result and is not passed on.
 		/// </summary>
 		protected void OnSearchResult(IAsyncResult asyncResult)
 		{
+			SearchResult result = m_MessageSearch.EndSearch(asyncResult);
 			// We have to re-invoke ourself in the window procedure thread we are in an
 			// alien thread we cannot do anything here
-			Invoke(new SearchResultDelegate(OnSearchResult), new object[]{ m_MessageSearch.EndSearch(asyncResult) });
+			if (result != null)
+				Invoke(new SearchResultDelegate(OnSearchResult), new object[]{ result });
 		}
 
 		/// <summary>
@@ -591,7 +598,6 @@ namespace HttpSpy.Forms
 
 		private void RegExCheckbox_CheckedChanged(object sender, System.EventArgs e)
 		{
-			m_MatchCaseCheckbox.Enabled  = !m_RegExCheckbox.Checked;
 			m_MatchWholeCheckbox.Enabled = !m_RegExCheckbox.Checked;
 		}
 

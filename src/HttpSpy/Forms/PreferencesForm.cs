@@ -354,7 +354,7 @@ namespace HttpSpy.Forms
             // 
             // m_OKButton
             // 
-            this.m_OKButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.m_OKButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.m_OKButton.Location = new System.Drawing.Point(140, 320);
             this.m_OKButton.Name = "m_OKButton";
             this.m_OKButton.TabIndex = 1;
@@ -697,8 +697,18 @@ namespace HttpSpy.Forms
 
         protected void OKButton_Click(object sender, System.EventArgs e)
         {
+            // The numbers are checked first; a bad one keeps the dialog open and changes nothing.
+            int bindPort, plainPort, messageCount, contentLength;
+            if (!int.TryParse(m_PortEdit.Text, out bindPort) || bindPort < IPEndPoint.MinPort || bindPort > IPEndPoint.MaxPort ||
+                !int.TryParse(m_ManualPortTextBox.Text, out plainPort) || plainPort < IPEndPoint.MinPort || plainPort > IPEndPoint.MaxPort ||
+                !int.TryParse(m_MessageCountEdit.Text, out messageCount) || !int.TryParse(m_ContentLengthEdit.Text, out contentLength))
+            {
+                MessageBox.Show(this, "The ports must be numbers from 0 to 65535, and the message count and content length whole numbers.",
+                  Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
             BindAddress = (IPAddress)m_AddressCombo.SelectedItem;
-            BindPort = System.Convert.ToInt32(m_PortEdit.Text);
+            BindPort = bindPort;
             AutoInternetExplorer = m_AutoInternetExplorerCheckbox.Checked;
             // These are separate checks, not else-ifs; the radios share one tab page, so at most
             // one is checked, and if none is, the previous type is kept.
@@ -712,17 +722,18 @@ namespace HttpSpy.Forms
                 ChainedProxyType = PROXY_SETTINGS.PLAIN_PROXY;
             ChainedProxyScript = m_ScriptTextBox.Text;
             ChainedProxyPlainAddress = m_ManualAddressTextBox.Text;
-            ChainedProxyPlainPort = System.Convert.ToInt32(m_ManualPortTextBox.Text);
+            ChainedProxyPlainPort = plainPort;
             ChainedProxyBypass = m_ManualBypassTextBox.Text;
             ChainedProxyBypassLocal = m_ManualBypassLocalCheckBox.Checked;
-            MaxMessageCount = System.Convert.ToInt32(m_MessageCountEdit.Text);
-            MaxContentLength = System.Convert.ToInt32(m_ContentLengthEdit.Text);
+            MaxMessageCount = messageCount;
+            MaxContentLength = contentLength;
             // This handler runs before the dialog closes with its OK result, so the notice appears
             // over the still-open preferences.
             if (ConnectionSettingsChanged)
                 MessageBox.Show(this,
                   "Your new connection settings will not take effect until HttpSpy is restarted",
                   "", MessageBoxButtons.OK);
+            DialogResult = DialogResult.OK;
         }
     }
 }

@@ -34,10 +34,10 @@ namespace HttpSpy.Proxy
             m_Target = uri;
 
             // Make sure we close the old socket, before a new connection can be made
-            if (m_Socket != null && m_Socket.Connected)
+            if (m_Socket != null)
             {
-                // Closed only when still connected; the reference is overwritten below either way,
-                // so the old socket is dropped.
+                // Closed even when its peer has already disconnected, before the reference is
+                // overwritten below.
                 m_Socket.Close();
             }
 

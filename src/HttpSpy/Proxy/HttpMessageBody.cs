@@ -261,15 +261,15 @@ namespace HttpSpy.Proxy
 
       MaxMemoryStream stream = new MaxMemoryStream(s_MaxBodySize);
 
-      // The loop ends only when at least length bytes have been read. A read can take bytes past
-      // length, and those bytes are relayed and counted too.
+      // Each read asks for no more than the bytes left of the body, so the next message on the
+      // connection stays unread.
       byte[] buffer = new byte[8192];
       int bodyPos = 0;
       int count;
 
       while (length > bodyPos)
       {
-        count = reader.Read(buffer, 0, buffer.Length);
+        count = reader.Read(buffer, 0, Math.Min(buffer.Length, length - bodyPos));
         if (count < 1)
           throw new EndOfStreamException("unexpected end-of-stream while reading fixed length body");
 
@@ -291,8 +291,7 @@ namespace HttpSpy.Proxy
       }
       catch { }
 
-      // This records the bytes actually relayed, which may be more than the declared length. The
-      // stored copy is still capped.
+      // This records the bytes relayed, the declared length. The stored copy is still capped.
       m_ContentLength = bodyPos;
       m_BodyData = stream.ToArray();
     }

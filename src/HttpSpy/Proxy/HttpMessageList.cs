@@ -146,8 +146,8 @@ namespace HttpSpy.Proxy
     /// <returns>the next message in the list, or null if not found</returns>
     public HttpMessage FindNext( HttpMessage msg )
     {
-      // find last request in the messages
-      int pos = LastIndexOf( msg );
+      // find the message's first occurrence, as FindPrevious does
+      int pos = IndexOf( msg );
       if (pos == -1 || pos == m_Messages.Count-1)
         return null;
 

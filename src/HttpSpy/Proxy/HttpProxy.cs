@@ -265,7 +265,8 @@ namespace HttpSpy.Proxy
       // when the listener stops.
       localProxy.LoadFromRegistry();
 
-      // create connector
+      // create connector, anew at each start, so a changed chained proxy takes effect
+      m_Connector = null;
       if (m_Connector == null && m_ChainedProxy.UseDetectProxy && m_ChainedProxy.DetectProxy.Length > 0)
       {
         CAutoProxy cap = new CAutoProxyClass();

@@ -29,7 +29,8 @@ namespace HttpSpy.Proxy
 
     public override bool TryKeepConnection(Uri uri)
     {
-      EndPoint uriEndPoint = GetEndPoint( uri );
+      // A proxied connection goes to the proxy, so the proxy's end point is the one compared.
+      EndPoint uriEndPoint = GetEndPoint( m_WebProxy.IsBypassed( uri ) ? uri : m_WebProxy.GetProxy( uri ) );
       // m_Socket is null until MakeConnection has run, so this is only valid after a first
       // connection.
       return m_Socket.Connected && uriEndPoint.Equals( m_Socket.RemoteEndPoint );

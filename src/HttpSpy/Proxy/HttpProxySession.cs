@@ -125,6 +125,9 @@ namespace HttpSpy.Proxy
             {
               try
               {
+                // The previous server socket is closed before another is made.
+                if (m_ServerSocket != null)
+                  m_ServerSocket.Close();
                 m_ServerSocket = connector.MakeConnection( uri );
                 m_ServerSocket.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 60000 );
                 serverStream = new NetworkStream( m_ServerSocket, true );
@@ -133,13 +136,15 @@ namespace HttpSpy.Proxy
               }
               catch ( SocketException ex )
               {
-                // These codes are ignored. The session then goes on, and later use of a missing
-                // server stream throws, which ends the session.
+                // These codes are ignored. The session then goes on without a server stream, so
+                // later use of it throws, which ends the session.
                 switch (ex.ErrorCode)
                 {
                   case 10060:    // no proxy running
                   case 11001:    // no host found
                     // silently go on with the request
+                    serverReader = null;
+                    serverWriter = null;
                     break;
 
                   default:
@@ -258,13 +263,20 @@ namespace HttpSpy.Proxy
             }
 
             // connection keep alive loop
-            for (;;)
+            for (bool resend = false; ; resend = true)
             {
               // write request to server
               request.WriteHeader( serverWriter, connector.ConnectionType == Connector.CONNECTION_TYPE.PROXY );
               // The body is relayed before the server is probed. If the server has closed, the
-              // request is sent again on a new connection.
-              request.StreamBody( clientReader, serverWriter );
+              // request is sent again on a new connection, with the body kept from the client.
+              if (resend)
+              {
+                byte[] body = request.Body.GetData( true );
+                if (body != null)
+                  serverWriter.Write( body, 0, body.Length );
+              }
+              else
+                request.StreamBody( clientReader, serverWriter );
 
               // flush body (required?)
               serverWriter.Flush();
@@ -276,6 +288,7 @@ namespace HttpSpy.Proxy
                 break;
 
               // reopen new connection
+              m_ServerSocket.Close();
               m_ServerSocket = connector.MakeConnection( uri );
               m_ServerSocket.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 60000 );
               serverStream = new NetworkStream( m_ServerSocket, true );
@@ -410,15 +423,14 @@ namespace HttpSpy.Proxy
       // close client socket
       try
       {
-        if (m_ClientSocket.Connected)
-          m_ClientSocket.Close();
+        m_ClientSocket.Close();
       }
       catch { }
 
       // close server socket
       try
       {
-        if (m_ServerSocket != null && m_ServerSocket.Connected)
+        if (m_ServerSocket != null)
           m_ServerSocket.Close();
       }
       catch { }

@@ -32,6 +32,8 @@ public class HttpRequest : HttpMessage
   {
    int pos = m_TopLine.IndexOf(' ') + 1;
    int pos2 = m_TopLine.IndexOf(' ', pos);
+   // A line with no version, such as "GET /", ends with the URL.
+   if (pos2 == -1) pos2 = m_TopLine.Length;
    return(m_TopLine.Substring(pos, pos2 - pos));
   }
  }

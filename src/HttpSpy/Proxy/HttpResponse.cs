@@ -37,8 +37,8 @@ public class HttpResponse : HttpMessage
    // Substring.
    if (pos == -1) return 200;
    int pos2 = m_TopLine.IndexOf(' ', pos);
-   // A status line with a code but no phrase returns 200 here rather than the code.
-   if (pos2 == -1) return 200;
+   // A status line with a code but no phrase ends with the code.
+   if (pos2 == -1) pos2 = m_TopLine.Length;
    return Convert.ToInt32(m_TopLine.Substring(pos, pos2 - pos));
   }
  }
@@ -100,6 +100,7 @@ public class HttpResponse : HttpMessage
   int ctLength = m_Headers.GetValueInt("content-length");
   string transferEncoding = m_Headers.GetValue("transfer-encoding");
   string proxyConnection = m_Headers.GetValue("proxy-connection");
+  string connection = m_Headers.GetValue("connection");
 
   // http://www.faqs.org/rfcs/rfc2616.html has good information
   // about how to search for end of HTTP message
@@ -111,7 +112,8 @@ public class HttpResponse : HttpMessage
   {
    m_Body.StreamChunkedBody(reader, writer);
   }
-  else if (ProtocolVersion < 1.1F || (proxyConnection != null && proxyConnection.ToLower().Equals("close")))
+  else if (ProtocolVersion < 1.1F || (proxyConnection != null && proxyConnection.ToLower().Equals("close"))
+    || (connection != null && connection.ToLower().Equals("close")))
   {
    m_Body.StreamEndOfFileBody(reader, writer);
   }

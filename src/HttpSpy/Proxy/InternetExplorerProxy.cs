@@ -60,7 +60,14 @@ public class InternetExplorerProxy
 
   if (UsePlainProxy != that.UsePlainProxy) return false;
   if (UsePlainProxy)
-   return(PlainProxy.Equals(that.PlainProxy) && PlainBypass.Equals(that.PlainBypass) && BypassLocalAddresses == that.BypassLocalAddresses);
+  {
+   // The proxies and the bypass list are compared by content, not by reference.
+   if (PlainProxy.Count != that.PlainProxy.Count || PlainBypass.Count != that.PlainBypass.Count || BypassLocalAddresses != that.BypassLocalAddresses) return false;
+   foreach (DictionaryEntry entry in PlainProxy)
+    if (string.Compare(entry.Value as string, that.PlainProxy[entry.Key] as string, true, CultureInfo.InvariantCulture) != 0) return false;
+   for (int i = 0; i < PlainBypass.Count; i++)
+    if (string.Compare(PlainBypass[i], that.PlainBypass[i], true, CultureInfo.InvariantCulture) != 0) return false;
+  }
  
   return true;
  }
@@ -215,14 +222,14 @@ public class InternetExplorerProxy
   RegistryKey rkey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\Connections", false);
   if (rkey == null) return false;
   byte[] bytes = (byte[])rkey.GetValue("DefaultConnectionSettings");
-  if (bytes == null) return false;
+  if (bytes == null) { rkey.Close(); return false; }
   // Layout: version, unknown, flags, then length-prefixed ASCII strings for proxies, bypass,
   // script, an unknown word, detect URL and 24 trailing bytes.
   BinaryReader reader = new BinaryReader(new MemoryStream(bytes, false), Encoding.ASCII);
 
   m_Version = reader.ReadUInt32();
   // IE versions < 6 are completely different, don't even try
-  if (m_Version < 60) return false;
+  if (m_Version < 60) { rkey.Close(); return false; }
   m_Unknown1 = reader.ReadUInt32();
   m_Flags = reader.ReadUInt32();
   LoadProtocolProxiesFromString(new string(reader.ReadChars(reader.ReadInt32())), m_PlainProxy);

@@ -12,8 +12,12 @@ public class Kernel
 	}
 
 	// http://support.microsoft.com/default.aspx?scid=kb;EN-US;q177661
-	[DllImport("Kernel32.dll", CharSet=CharSet.Auto)]
-	public static extern int GetLastError();
+	// The runtime may change the thread's error code between calls, so the code it kept after the
+	// last call made with SetLastError is returned.
+	public static int GetLastError()
+	{
+		return Marshal.GetLastWin32Error();
+	}
 
 }
 

@@ -118,8 +118,8 @@ namespace HttpSpy.Proxy
                     // Conditionally retrieve remote host
                     if (gc.Count > 2)
                     {
-                        // An unmatched optional group gives an empty string, not null, so a bare
-                        // "PROXY" still reaches the null checks below with a non-null value.
+                        // An unmatched optional group gives an empty string, which the checks below
+                        // skip like a missing host.
                         proxyInfo = gc[2].Value;
                     }
 
@@ -131,11 +131,11 @@ namespace HttpSpy.Proxy
                             proxyStubs.Add(new DirectConnector());
                             continue;
                         case "PROXY":
-                            if (proxyInfo != null)
+                            if (!string.IsNullOrEmpty(proxyInfo))
                                 proxyStubs.Add(new HttpProxyConnector(proxyInfo));
                             continue;
                         case "SOCKS":
-                            if (proxyInfo != null)
+                            if (!string.IsNullOrEmpty(proxyInfo))
                                 proxyStubs.Add(new SocksProxyConnector(proxyInfo));
                             continue;
                     }

@@ -47,7 +47,8 @@ public class WinInet
   [MarshalAs(UnmanagedType.U4)] 
   int dwReserved);
 
- [DllImport("wininet.dll", CharSet=CharSet.Auto)]
+ // The function exists in an ANSI form only.
+ [DllImport("wininet.dll", CharSet=CharSet.Ansi)]
  [return: MarshalAs(UnmanagedType.Bool)]
  public static extern bool DetectAutoProxyUrl(
   StringBuilder autoProxyUrl, 
