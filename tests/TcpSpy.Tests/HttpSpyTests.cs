@@ -76,6 +76,59 @@ namespace TcpSpy.Tests
             Assert.False(new RegexSearch("(unclosed", false).Search(lMessages, 0, 0).Success);
         }
 
+        private class SearchingFindDialog : FindDialog
+        {
+            public SearchingFindDialog(TrafficViewer aViewer, ContentViewer aContent) : base(aViewer, aContent) { }
+
+            public IAsyncResult Search(string aText)
+            {
+                m_ExpressionCombo.Text = aText;
+                FindNextButton_Click(this, EventArgs.Empty);
+                return m_AsyncSearch;
+            }
+        }
+
+        [Fact]
+        public void ClosingFindWhileItSearchesCancelsTheSearch()
+        {
+            using (System.Windows.Forms.Form lOwner = new System.Windows.Forms.Form())
+            {
+                TrafficViewer lViewer = new TrafficViewer();
+                ContentViewer lContent = new ContentViewer();
+                lOwner.Controls.Add(lViewer);
+                lOwner.Controls.Add(lContent);
+                lViewer.MaxMessages = 1000;
+                string lBody = new string('x', 20000);
+                for (int i = 0; i < 150; i++)
+                {
+                    HttpMessage[] lExchange = Exchange("GET http://big.example/ HTTP/1.1\r\n\r\n", "HTTP/1.1 200 OK\r\nContent-Length: 20000\r\n\r\n" + lBody);
+                    lViewer.AddRequest((HttpRequest)lExchange[0]);
+                    lViewer.AddResponse((HttpResponse)lExchange[1]);
+                }
+                lOwner.Show();
+                SearchingFindDialog lFind = new SearchingFindDialog(lViewer, lContent);
+                lFind.Show(lOwner);
+                System.Diagnostics.Stopwatch lWatch = System.Diagnostics.Stopwatch.StartNew();
+                IAsyncResult lSearch = lFind.Search("absent");
+                lFind.Close();
+                Assert.True(lSearch.AsyncWaitHandle.WaitOne(5000));
+                long lCancelled = lWatch.ElapsedMilliseconds;
+
+                // The same search left to run takes much longer than the cancelled one.
+                lFind = new SearchingFindDialog(lViewer, lContent);
+                lFind.Show(lOwner);
+                lWatch.Restart();
+                lFind.Search("absent");
+                TestSupport.CloseMessageBoxes(() =>
+                {
+                    while (lFind.SearchInProgress)
+                        System.Windows.Forms.Application.DoEvents();
+                });
+                Assert.True(lCancelled * 4 < lWatch.ElapsedMilliseconds, lCancelled + " ms cancelled, " + lWatch.ElapsedMilliseconds + " ms whole");
+                lFind.Close();
+            }
+        }
+
         [Fact]
         public void DecodesAChunkedBodyWithoutItsFraming()
         {
