@@ -88,6 +88,12 @@ namespace TcpSpy.Tests
             Assert.Equal(2, lFirst.WebContentInfoList.Single(s => s.StatName == "text/plain").CallCount);
             Assert.Equal(1, lFirst.WebContentInfoList.Single(s => s.StatName == "text/xml").CallCount);
 
+            // Without shortening, a SOAP action is the web method name as sent.
+            Core.Options.FlattenWebMethodName = false;
+            ProfileSession lSoap = new ProfileSession("soap");
+            TestSupport.Capture(lSoap, "POST /svc HTTP/1.1\r\nSOAPAction: \"http://tempuri.org/GetData\"\r\n\r\n", TestSupport.Response("text/xml", "<r/>"));
+            Assert.Equal("http://tempuri.org/GetData", lSoap.WebMethodRequestInfoList.Single().StatName);
+
             // A call with no bytes sent is the minimum, not a mark for "unset".
             StatInfo lMinimum = new StatInfo("min");
             lMinimum.AddCall(new ConnectionView { BytesSent = 0 });
