@@ -12,7 +12,7 @@ namespace Daldevel.Utils
 		/// </summary>
 		public static DateTime GetEndOfDay(DateTime aDateTime)
 		{
-			return (aDateTime.Date).Add(new TimeSpan(0, 23, 59, 59));
+			return aDateTime.Date.Add(new TimeSpan(0, 23, 59, 59));
 		}
 
 		public static DateTime GetStartOfDay(DateTime aDateTime)

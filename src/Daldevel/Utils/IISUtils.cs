@@ -44,7 +44,7 @@ namespace Daldevel.Utils
 			{
 				if (String.IsNullOrEmpty(aRootFolder) || String.IsNullOrEmpty(aVirtualDirectoryName))
 				{
-					throw new ArgumentException(String.Format("aRootFolder or aVirtualDirectoryName are not supplied"));
+					throw new ArgumentException("aRootFolder or aVirtualDirectoryName are not supplied");
 				}
 				
 				using (DirectoryEntry DE = new DirectoryEntry(aRootFolder))
@@ -111,14 +111,13 @@ namespace Daldevel.Utils
 			{
 				if (String.IsNullOrEmpty(aRootFolder) || String.IsNullOrEmpty(aVirtualDirectoryName))
 				{
-					throw new ArgumentException(String.Format("aRootFolder or aVirtualDirectoryName are not supplied"));
+					throw new ArgumentException("aRootFolder or aVirtualDirectoryName are not supplied");
 				}
 				
 				using (DirectoryEntry DE = new DirectoryEntry(aRootFolder))
 				{
 					DE.RefreshCache();
-					DirectoryEntry VD = DE.Children.Find(aVirtualDirectoryName, DE.SchemaClassName);
-					return VD;
+					return DE.Children.Find(aVirtualDirectoryName, DE.SchemaClassName);
 				}
 			}
 			catch(DirectoryNotFoundException)
@@ -146,115 +145,115 @@ namespace Daldevel.Utils
 		public static string ReadAllProperties(string aRootFolder, string aDirectoryName)
 		{
 			DirectoryEntry VD = GetVirtualDirectory(aRootFolder, aDirectoryName);
-			string LoL = "";
-			LoL += "/n AccessExecute: "  + VD.Properties["AccessExecute"].Value;
-			LoL += "/n AccessFlags: "  + VD.Properties["AccessFlags"].Value;
-			LoL += "/n AccessNoRemoteExecute: "  + VD.Properties["AccessNoRemoteExecute"].Value;
-			LoL += "/n AccessNoRemoteRead: "  + VD.Properties["AccessNoRemoteRead"].Value;
-			LoL += "/n AccessNoRemoteScript: "  + VD.Properties["AccessNoRemoteScript"].Value;
-			LoL += "/n AccessNoRemoteWrite: "  + VD.Properties["AccessNoRemoteWrite"].Value;
-			LoL += "/n AccessRead: "  + VD.Properties["AccessRead"].Value;
-			LoL += "/n AccessSource: "  + VD.Properties["AccessSource"].Value;
-			LoL += "/n AccessScript: "  + VD.Properties["AccessScript"].Value;
-			LoL += "/n AccessSSL: "  + VD.Properties["AccessSSL"].Value;
-			LoL += "/n AccessSSL128: "  + VD.Properties["AccessSSL128"].Value;
-			LoL += "/n AccessSSLFlags: "  + VD.Properties["AccessSSLFlags"].Value;
-			LoL += "/n AccessSSLMapCert: "  + VD.Properties["AccessSSLMapCert"].Value;
-			LoL += "/n AccessSSLNegotiateCert: "  + VD.Properties["AccessSSLNegotiateCert"].Value;
-			LoL += "/n AccessSSLRequireCert: "  + VD.Properties["AccessSSLRequireCert"].Value;
-			LoL += "/n AccessWrite: "  + VD.Properties["AccessWrite"].Value;
-			LoL += "/n AnonymousPasswordSync: "  + VD.Properties["AnonymousPasswordSync"].Value;
-			LoL += "/n AnonymousUserName: "  + VD.Properties["AnonymousUserName"].Value;
-			LoL += "/n AnonymousUserPass: "  + VD.Properties["AnonymousUserPass"].Value;
-			LoL += "/n AppAllowClientDebug: "  + VD.Properties["AppAllowClientDebug"].Value;
-			LoL += "/n AppAllowDebugging: "  + VD.Properties["AppAllowDebugging"].Value;
-			LoL += "/n AppFriendlyName: "  + VD.Properties["AppFriendlyName"].Value;
-			LoL += "/n AppIsolated: "  + VD.Properties["AppIsolated"].Value;
-			LoL += "/n AppOopRecoverLimit: "  + VD.Properties["AppOopRecoverLimit"].Value;
-			LoL += "/n AppPackageID: "  + VD.Properties["AppPackageID"].Value;
-			LoL += "/n AppPackageName: "  + VD.Properties["AppPackageName"].Value;
-			LoL += "/n AppRoot: "  + VD.Properties["AppRoot"].Value;
-			LoL += "/n AppWamClsID: "  + VD.Properties["AppWamClsID"].Value;
-			LoL += "/n AspAllowOutOfProcComponents: "  + VD.Properties["AspAllowOutOfProcComponents"].Value;
-			LoL += "/n AspAllowSessionState: "  + VD.Properties["AspAllowSessionState"].Value;
-			LoL += "/n AspBufferingOn: "  + VD.Properties["AspBufferingOn"].Value;
-			LoL += "/n AspCodepage: "  + VD.Properties["AspCodepage"].Value;
-			LoL += "/n AspEnableApplicationRestart: "  + VD.Properties["AspEnableApplicationRestart"].Value;
-			LoL += "/n AspEnableAspHtmlFallback: "  + VD.Properties["AspEnableAspHtmlFallback"].Value;
-			LoL += "/n AspEnableChunkedEncoding: "  + VD.Properties["AspEnableChunkedEncoding"].Value;
-			LoL += "/n AspEnableParentPaths: "  + VD.Properties["AspEnableParentPaths"].Value;
-			LoL += "/n AspEnableTypelibCache: "  + VD.Properties["AspEnableTypelibCache"].Value;
-			LoL += "/n AspErrorsToNTLog: "  + VD.Properties["AspErrorsToNTLog"].Value;
-			LoL += "/n AspExceptionCatchEnable: "  + VD.Properties["AspExceptionCatchEnable"].Value;
-			LoL += "/n AspLogErrorRequests: "  + VD.Properties["AspLogErrorRequests"].Value;
-			LoL += "/n AspProcessorThreadMax: "  + VD.Properties["AspProcessorThreadMax"].Value;
-			LoL += "/n AspQueueConnectionTestTime: "  + VD.Properties["AspQueueConnectionTestTime"].Value;
-			LoL += "/n AspQueueTimeout: "  + VD.Properties["AspQueueTimeout"].Value;
-			LoL += "/n AspRequestQueueMax: "  + VD.Properties["AspRequestQueueMax"].Value;
-			LoL += "/n AspScriptEngineCacheMax: "  + VD.Properties["AspScriptEngineCacheMax"].Value;
-			LoL += "/n AspScriptErrorMessage: "  + VD.Properties["AspScriptErrorMessage"].Value;
-			LoL += "/n AspScriptErrorSentToBrowser: "  + VD.Properties["AspScriptErrorSentToBrowser"].Value;
-			LoL += "/n AspScriptFileCacheSize: "  + VD.Properties["AspScriptFileCacheSize"].Value;
-			LoL += "/n AspScriptLanguage: "  + VD.Properties["AspScriptLanguage"].Value;
-			LoL += "/n AspScriptTimeout: "  + VD.Properties["AspScriptTimeout"].Value;
-			LoL += "/n AspSessionMax: "  + VD.Properties["AspSessionMax"].Value;
-			LoL += "/n AspSessionTimeout: "  + VD.Properties["AspSessionTimeout"].Value;
-			LoL += "/n AspThreadGateEnabled: "  + VD.Properties["AspThreadGateEnabled"].Value;
-			LoL += "/n AspThreadGateLoadHigh: "  + VD.Properties["AspThreadGateLoadHigh"].Value;
-			LoL += "/n AspThreadGateLoadLow: "  + VD.Properties["AspThreadGateLoadLow"].Value;
-			LoL += "/n AspThreadGateSleepDelay: "  + VD.Properties["AspThreadGateSleepDelay"].Value;
-			LoL += "/n AspThreadGateSleepMax: "  + VD.Properties["AspThreadGateSleepMax"].Value;
-			LoL += "/n AspThreadGateTimeSlice: "  + VD.Properties["AspThreadGateTimeSlice"].Value;
-			LoL += "/n AspTrackThreadingModel: "  + VD.Properties["AspTrackThreadingModel"].Value;
-			LoL += "/n AuthAnonymous: "  + VD.Properties["AuthAnonymous"].Value;
-			LoL += "/n AuthBasic: "  + VD.Properties["AuthBasic"].Value;
-			LoL += "/n AuthFlags: "  + VD.Properties["AuthFlags"].Value;
-			LoL += "/n AuthNTLM: "  + VD.Properties["AuthNTLM"].Value;
-			LoL += "/n AuthPersistence: "  + VD.Properties["AuthPersistence"].Value;
-			LoL += "/n AuthPersistSingleRequest: "  + VD.Properties["AuthPersistSingleRequest"].Value;
-			LoL += "/n AuthPersistSingleRequestIfProxy: "  + VD.Properties["AuthPersistSingleRequestIfProxy"].Value;
-			LoL += "/n AuthPersistSingleRequestAlwaysIfProxy: "  + VD.Properties["AuthPersistSingleRequestAlwaysIfProxy"].Value;
-			LoL += "/n CacheControlCustom: "  + VD.Properties["CacheControlCustom"].Value;
-			LoL += "/n CacheControlMaxAge: "  + VD.Properties["CacheControlMaxAge"].Value;
-			LoL += "/n CacheControlNoCache: "  + VD.Properties["CacheControlNoCache"].Value;
-			LoL += "/n CacheISAPI: "  + VD.Properties["CacheISAPI"].Value;
-			LoL += "/n ContentIndexed: "  + VD.Properties["ContentIndexed"].Value;
-			LoL += "/n CpuAppEnabled: "  + VD.Properties["CpuAppEnabled"].Value;
-			LoL += "/n CpuCgiEnabled: "  + VD.Properties["CpuCgiEnabled"].Value;
-			LoL += "/n CreateCGIWithNewConsole: "  + VD.Properties["CreateCGIWithNewConsole"].Value;
-			LoL += "/n CreateProcessAsUser: "  + VD.Properties["CreateProcessAsUser"].Value;
-			LoL += "/n DefaultDoc: "  + VD.Properties["DefaultDoc"].Value;
-			LoL += "/n DefaultDocFooter: "  + VD.Properties["DefaultDocFooter"].Value;
-			LoL += "/n DefaultLogonDomain: "  + VD.Properties["DefaultLogonDomain"].Value;
-			LoL += "/n DirBrowseFlags: "  + VD.Properties["DirBrowseFlags"].Value;
-			LoL += "/n DirBrowseShowDate: "  + VD.Properties["DirBrowseShowDate"].Value;
-			LoL += "/n DirBrowseShowExtension: "  + VD.Properties["DirBrowseShowExtension"].Value;
-			LoL += "/n DirBrowseShowLongDate: "  + VD.Properties["DirBrowseShowLongDate"].Value;
-			LoL += "/n DirBrowseShowSize: "  + VD.Properties["DirBrowseShowSize"].Value;
-			LoL += "/n DirBrowseShowTime: "  + VD.Properties["DirBrowseShowTime"].Value;
-			LoL += "/n DontLog: "  + VD.Properties["DontLog"].Value;
-			LoL += "/n EnableDefaultDoc: "  + VD.Properties["EnableDefaultDoc"].Value;
-			LoL += "/n EnableDirBrowsing: "  + VD.Properties["EnableDirBrowsing"].Value;
-			LoL += "/n EnableDocFooter: "  + VD.Properties["EnableDocFooter"].Value;
-			LoL += "/n EnableReverseDns: "  + VD.Properties["EnableReverseDns"].Value;
-			LoL += "/n HttpCustomHeaders: "  + VD.Properties["HttpCustomHeaders"].Value;
-			LoL += "/n HttpExpires: "  + VD.Properties["HttpExpires"].Value;
-			LoL += "/n HttpRedirect: "  + VD.Properties["HttpRedirect"].Value;
-			LoL += "/n IPSecurity: "  + VD.Properties["IPSecurity"].Value;
-			LoL += "/n LogonMethod: "  + VD.Properties["LogonMethod"].Value;
-			LoL += "/n Path: "  + VD.Properties["Path"].Value;
-			LoL += "/n PoolIDCTimeout: "  + VD.Properties["PoolIDCTimeout"].Value;
-			LoL += "/n PutReadSize: "  + VD.Properties["PutReadSize"].Value;
-			LoL += "/n Realm: "  + VD.Properties["Realm"].Value;
-			LoL += "/n RedirectHeaders: "  + VD.Properties["RedirectHeaders"].Value;
-			LoL += "/n ScriptMaps: "  + VD.Properties["ScriptMaps"].Value;
-			LoL += "/n SSIExecDisable: "  + VD.Properties["SSIExecDisable"].Value;
-			LoL += "/n UNCAuthenticationPassthrough: "  + VD.Properties["UNCAuthenticationPassthrough"].Value;
-			LoL += "/n UNCPassword: "  + VD.Properties["UNCPassword"].Value;
-			LoL += "/n UNCUserName: "  + VD.Properties["UNCUserName"].Value;
-			LoL += "/n UploadReadAheadSize: "  + VD.Properties["UploadReadAheadSize"].Value;
+			string lProperties = "";
+			lProperties += "/n AccessExecute: "  + VD.Properties["AccessExecute"].Value;
+			lProperties += "/n AccessFlags: "  + VD.Properties["AccessFlags"].Value;
+			lProperties += "/n AccessNoRemoteExecute: "  + VD.Properties["AccessNoRemoteExecute"].Value;
+			lProperties += "/n AccessNoRemoteRead: "  + VD.Properties["AccessNoRemoteRead"].Value;
+			lProperties += "/n AccessNoRemoteScript: "  + VD.Properties["AccessNoRemoteScript"].Value;
+			lProperties += "/n AccessNoRemoteWrite: "  + VD.Properties["AccessNoRemoteWrite"].Value;
+			lProperties += "/n AccessRead: "  + VD.Properties["AccessRead"].Value;
+			lProperties += "/n AccessSource: "  + VD.Properties["AccessSource"].Value;
+			lProperties += "/n AccessScript: "  + VD.Properties["AccessScript"].Value;
+			lProperties += "/n AccessSSL: "  + VD.Properties["AccessSSL"].Value;
+			lProperties += "/n AccessSSL128: "  + VD.Properties["AccessSSL128"].Value;
+			lProperties += "/n AccessSSLFlags: "  + VD.Properties["AccessSSLFlags"].Value;
+			lProperties += "/n AccessSSLMapCert: "  + VD.Properties["AccessSSLMapCert"].Value;
+			lProperties += "/n AccessSSLNegotiateCert: "  + VD.Properties["AccessSSLNegotiateCert"].Value;
+			lProperties += "/n AccessSSLRequireCert: "  + VD.Properties["AccessSSLRequireCert"].Value;
+			lProperties += "/n AccessWrite: "  + VD.Properties["AccessWrite"].Value;
+			lProperties += "/n AnonymousPasswordSync: "  + VD.Properties["AnonymousPasswordSync"].Value;
+			lProperties += "/n AnonymousUserName: "  + VD.Properties["AnonymousUserName"].Value;
+			lProperties += "/n AnonymousUserPass: "  + VD.Properties["AnonymousUserPass"].Value;
+			lProperties += "/n AppAllowClientDebug: "  + VD.Properties["AppAllowClientDebug"].Value;
+			lProperties += "/n AppAllowDebugging: "  + VD.Properties["AppAllowDebugging"].Value;
+			lProperties += "/n AppFriendlyName: "  + VD.Properties["AppFriendlyName"].Value;
+			lProperties += "/n AppIsolated: "  + VD.Properties["AppIsolated"].Value;
+			lProperties += "/n AppOopRecoverLimit: "  + VD.Properties["AppOopRecoverLimit"].Value;
+			lProperties += "/n AppPackageID: "  + VD.Properties["AppPackageID"].Value;
+			lProperties += "/n AppPackageName: "  + VD.Properties["AppPackageName"].Value;
+			lProperties += "/n AppRoot: "  + VD.Properties["AppRoot"].Value;
+			lProperties += "/n AppWamClsID: "  + VD.Properties["AppWamClsID"].Value;
+			lProperties += "/n AspAllowOutOfProcComponents: "  + VD.Properties["AspAllowOutOfProcComponents"].Value;
+			lProperties += "/n AspAllowSessionState: "  + VD.Properties["AspAllowSessionState"].Value;
+			lProperties += "/n AspBufferingOn: "  + VD.Properties["AspBufferingOn"].Value;
+			lProperties += "/n AspCodepage: "  + VD.Properties["AspCodepage"].Value;
+			lProperties += "/n AspEnableApplicationRestart: "  + VD.Properties["AspEnableApplicationRestart"].Value;
+			lProperties += "/n AspEnableAspHtmlFallback: "  + VD.Properties["AspEnableAspHtmlFallback"].Value;
+			lProperties += "/n AspEnableChunkedEncoding: "  + VD.Properties["AspEnableChunkedEncoding"].Value;
+			lProperties += "/n AspEnableParentPaths: "  + VD.Properties["AspEnableParentPaths"].Value;
+			lProperties += "/n AspEnableTypelibCache: "  + VD.Properties["AspEnableTypelibCache"].Value;
+			lProperties += "/n AspErrorsToNTLog: "  + VD.Properties["AspErrorsToNTLog"].Value;
+			lProperties += "/n AspExceptionCatchEnable: "  + VD.Properties["AspExceptionCatchEnable"].Value;
+			lProperties += "/n AspLogErrorRequests: "  + VD.Properties["AspLogErrorRequests"].Value;
+			lProperties += "/n AspProcessorThreadMax: "  + VD.Properties["AspProcessorThreadMax"].Value;
+			lProperties += "/n AspQueueConnectionTestTime: "  + VD.Properties["AspQueueConnectionTestTime"].Value;
+			lProperties += "/n AspQueueTimeout: "  + VD.Properties["AspQueueTimeout"].Value;
+			lProperties += "/n AspRequestQueueMax: "  + VD.Properties["AspRequestQueueMax"].Value;
+			lProperties += "/n AspScriptEngineCacheMax: "  + VD.Properties["AspScriptEngineCacheMax"].Value;
+			lProperties += "/n AspScriptErrorMessage: "  + VD.Properties["AspScriptErrorMessage"].Value;
+			lProperties += "/n AspScriptErrorSentToBrowser: "  + VD.Properties["AspScriptErrorSentToBrowser"].Value;
+			lProperties += "/n AspScriptFileCacheSize: "  + VD.Properties["AspScriptFileCacheSize"].Value;
+			lProperties += "/n AspScriptLanguage: "  + VD.Properties["AspScriptLanguage"].Value;
+			lProperties += "/n AspScriptTimeout: "  + VD.Properties["AspScriptTimeout"].Value;
+			lProperties += "/n AspSessionMax: "  + VD.Properties["AspSessionMax"].Value;
+			lProperties += "/n AspSessionTimeout: "  + VD.Properties["AspSessionTimeout"].Value;
+			lProperties += "/n AspThreadGateEnabled: "  + VD.Properties["AspThreadGateEnabled"].Value;
+			lProperties += "/n AspThreadGateLoadHigh: "  + VD.Properties["AspThreadGateLoadHigh"].Value;
+			lProperties += "/n AspThreadGateLoadLow: "  + VD.Properties["AspThreadGateLoadLow"].Value;
+			lProperties += "/n AspThreadGateSleepDelay: "  + VD.Properties["AspThreadGateSleepDelay"].Value;
+			lProperties += "/n AspThreadGateSleepMax: "  + VD.Properties["AspThreadGateSleepMax"].Value;
+			lProperties += "/n AspThreadGateTimeSlice: "  + VD.Properties["AspThreadGateTimeSlice"].Value;
+			lProperties += "/n AspTrackThreadingModel: "  + VD.Properties["AspTrackThreadingModel"].Value;
+			lProperties += "/n AuthAnonymous: "  + VD.Properties["AuthAnonymous"].Value;
+			lProperties += "/n AuthBasic: "  + VD.Properties["AuthBasic"].Value;
+			lProperties += "/n AuthFlags: "  + VD.Properties["AuthFlags"].Value;
+			lProperties += "/n AuthNTLM: "  + VD.Properties["AuthNTLM"].Value;
+			lProperties += "/n AuthPersistence: "  + VD.Properties["AuthPersistence"].Value;
+			lProperties += "/n AuthPersistSingleRequest: "  + VD.Properties["AuthPersistSingleRequest"].Value;
+			lProperties += "/n AuthPersistSingleRequestIfProxy: "  + VD.Properties["AuthPersistSingleRequestIfProxy"].Value;
+			lProperties += "/n AuthPersistSingleRequestAlwaysIfProxy: "  + VD.Properties["AuthPersistSingleRequestAlwaysIfProxy"].Value;
+			lProperties += "/n CacheControlCustom: "  + VD.Properties["CacheControlCustom"].Value;
+			lProperties += "/n CacheControlMaxAge: "  + VD.Properties["CacheControlMaxAge"].Value;
+			lProperties += "/n CacheControlNoCache: "  + VD.Properties["CacheControlNoCache"].Value;
+			lProperties += "/n CacheISAPI: "  + VD.Properties["CacheISAPI"].Value;
+			lProperties += "/n ContentIndexed: "  + VD.Properties["ContentIndexed"].Value;
+			lProperties += "/n CpuAppEnabled: "  + VD.Properties["CpuAppEnabled"].Value;
+			lProperties += "/n CpuCgiEnabled: "  + VD.Properties["CpuCgiEnabled"].Value;
+			lProperties += "/n CreateCGIWithNewConsole: "  + VD.Properties["CreateCGIWithNewConsole"].Value;
+			lProperties += "/n CreateProcessAsUser: "  + VD.Properties["CreateProcessAsUser"].Value;
+			lProperties += "/n DefaultDoc: "  + VD.Properties["DefaultDoc"].Value;
+			lProperties += "/n DefaultDocFooter: "  + VD.Properties["DefaultDocFooter"].Value;
+			lProperties += "/n DefaultLogonDomain: "  + VD.Properties["DefaultLogonDomain"].Value;
+			lProperties += "/n DirBrowseFlags: "  + VD.Properties["DirBrowseFlags"].Value;
+			lProperties += "/n DirBrowseShowDate: "  + VD.Properties["DirBrowseShowDate"].Value;
+			lProperties += "/n DirBrowseShowExtension: "  + VD.Properties["DirBrowseShowExtension"].Value;
+			lProperties += "/n DirBrowseShowLongDate: "  + VD.Properties["DirBrowseShowLongDate"].Value;
+			lProperties += "/n DirBrowseShowSize: "  + VD.Properties["DirBrowseShowSize"].Value;
+			lProperties += "/n DirBrowseShowTime: "  + VD.Properties["DirBrowseShowTime"].Value;
+			lProperties += "/n DontLog: "  + VD.Properties["DontLog"].Value;
+			lProperties += "/n EnableDefaultDoc: "  + VD.Properties["EnableDefaultDoc"].Value;
+			lProperties += "/n EnableDirBrowsing: "  + VD.Properties["EnableDirBrowsing"].Value;
+			lProperties += "/n EnableDocFooter: "  + VD.Properties["EnableDocFooter"].Value;
+			lProperties += "/n EnableReverseDns: "  + VD.Properties["EnableReverseDns"].Value;
+			lProperties += "/n HttpCustomHeaders: "  + VD.Properties["HttpCustomHeaders"].Value;
+			lProperties += "/n HttpExpires: "  + VD.Properties["HttpExpires"].Value;
+			lProperties += "/n HttpRedirect: "  + VD.Properties["HttpRedirect"].Value;
+			lProperties += "/n IPSecurity: "  + VD.Properties["IPSecurity"].Value;
+			lProperties += "/n LogonMethod: "  + VD.Properties["LogonMethod"].Value;
+			lProperties += "/n Path: "  + VD.Properties["Path"].Value;
+			lProperties += "/n PoolIDCTimeout: "  + VD.Properties["PoolIDCTimeout"].Value;
+			lProperties += "/n PutReadSize: "  + VD.Properties["PutReadSize"].Value;
+			lProperties += "/n Realm: "  + VD.Properties["Realm"].Value;
+			lProperties += "/n RedirectHeaders: "  + VD.Properties["RedirectHeaders"].Value;
+			lProperties += "/n ScriptMaps: "  + VD.Properties["ScriptMaps"].Value;
+			lProperties += "/n SSIExecDisable: "  + VD.Properties["SSIExecDisable"].Value;
+			lProperties += "/n UNCAuthenticationPassthrough: "  + VD.Properties["UNCAuthenticationPassthrough"].Value;
+			lProperties += "/n UNCPassword: "  + VD.Properties["UNCPassword"].Value;
+			lProperties += "/n UNCUserName: "  + VD.Properties["UNCUserName"].Value;
+			lProperties += "/n UploadReadAheadSize: "  + VD.Properties["UploadReadAheadSize"].Value;
 			VD.Dispose();
-			return LoL;	
+			return lProperties;	
 		}
 		
 		/// <summary>
@@ -370,7 +369,7 @@ namespace Daldevel.Utils
 		/// </summary>
 		public static bool TerminateAspWorkerProcess()
 		{
-			return (SystemUtils.TerminateProcess(IISUtils.ASP_NET_WP_PROCESS) || SystemUtils.TerminateProcess(IISUtils.W3WP_PROCESS));
+			return (SystemUtils.TerminateProcess(ASP_NET_WP_PROCESS) || SystemUtils.TerminateProcess(W3WP_PROCESS));
 		}
 	}
 }

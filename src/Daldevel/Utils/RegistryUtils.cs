@@ -14,8 +14,7 @@ namespace Daldevel.Utils
         /// </summary>
         public static byte[] GetBytesValue(RegistryKey aRegistryKey, string aSubKey, string aName)
         {
-            byte[] aValue = GetValue(aRegistryKey, aSubKey, aName) as byte[];
-            return aValue;
+            return GetValue(aRegistryKey, aSubKey, aName) as byte[];
         }
 
         public static int? GetIntegerValue(RegistryKey aRegistryKey, string aSubKey, string aName)

@@ -10,7 +10,7 @@ namespace Daldevel.Utils
     {
         public static bool AreCaseInsensitiveEquals(string aValue1, string aValue2)
         {
-            return string.Compare(aValue1, aValue2, System.StringComparison.InvariantCultureIgnoreCase) == 0;
+            return string.Compare(aValue1, aValue2, StringComparison.InvariantCultureIgnoreCase) == 0;
         }
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace Daldevel.Utils
         {
             try
             {
-                Guid aGuid = new Guid(aValue);
+                new Guid(aValue);
                 return true;
             }
             catch
@@ -61,7 +61,7 @@ namespace Daldevel.Utils
         /// Joins with the separator between items only. A null array gives null, and a single item
         /// is returned unchanged.
         /// </summary>
-        public static string ToString(string[] aStrings, string aSuffix)
+        public static string ToString(string[] aStrings, string aSeparator)
         {
             if (aStrings == null) return null;
 
@@ -81,7 +81,7 @@ namespace Daldevel.Utils
                 // gives "a, b, c".
                 if (aCount < aStrings.Length)
                 {
-                    aStringBuilder.Append(aSuffix);
+                    aStringBuilder.Append(aSeparator);
                 }
             }
 

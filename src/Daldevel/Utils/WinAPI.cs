@@ -86,9 +86,6 @@ namespace Daldevel.Utils
         }
 
         [DllImport("user32.dll")]
-        public static extern IntPtr CopyIcon(IntPtr hIcon);
-
-        [DllImport("user32.dll")]
         public static extern bool DestroyIcon(IntPtr hIcon);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]

@@ -24,16 +24,16 @@ namespace Daldevel.Utils
 
         public static bool ForceForegroundWindow(IntPtr hWnd)
         {
-            IntPtr forgroundWindow = WinAPI.GetForegroundWindow();
+            IntPtr foregroundWindow = WinAPI.GetForegroundWindow();
 
-            if (hWnd == forgroundWindow)
+            if (hWnd == foregroundWindow)
             {
                 return true;
             }
 
             uint dummyProcessId;
 
-            uint currentForegroundWindowThreadId = WinAPI.GetWindowThreadProcessId(forgroundWindow, out dummyProcessId);
+            uint currentForegroundWindowThreadId = WinAPI.GetWindowThreadProcessId(foregroundWindow, out dummyProcessId);
             uint targetWindowThreadId = WinAPI.GetWindowThreadProcessId(hWnd, out dummyProcessId);
 
             // SetForegroundWindow is often refused for another thread's window. Attaching the
@@ -101,8 +101,7 @@ namespace Daldevel.Utils
 
             // Text longer than the buffer is truncated to the buffer size. The returned count sets
             // Length so no trailing slack remains.
-            int test = WinAPI.GetWindowText(hWnd, lpText, lpText.Capacity + 1);
-            lpText.Length = test;
+            lpText.Length = WinAPI.GetWindowText(hWnd, lpText, lpText.Capacity + 1);
 
             return lpText.ToString();
         }
