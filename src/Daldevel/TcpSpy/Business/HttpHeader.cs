@@ -26,10 +26,10 @@ namespace Daldevel.TcpSpy.Business
         private static int ExtractCode(string aLine)
         {
             aLine = aLine.Trim();
-            var sp = aLine.IndexOf(" ");
-            if(sp > -1) {
+            var space = aLine.IndexOf(" ");
+            if(space > -1) {
                 try {
-                    return int.Parse(aLine.Substring(0, sp));
+                    return int.Parse(aLine.Substring(0, space));
                 }
                 catch {
                 }
@@ -40,8 +40,8 @@ namespace Daldevel.TcpSpy.Business
         private static string ExtractUrl(string aLine)
         {
             aLine = aLine.Trim();
-            var ep = aLine.IndexOf(" ");
-            return (ep > -1) ? aLine.Substring(0, ep) : "";
+            var space = aLine.IndexOf(" ");
+            return (space > -1) ? aLine.Substring(0, space) : "";
         }
 
         public string CharSet
@@ -247,9 +247,9 @@ namespace Daldevel.TcpSpy.Business
                 if (line.StartsWith("Content-Type:", StringComparison.InvariantCultureIgnoreCase)) {
                     
                     string charSet;
-                    var res = line.ExtractWebContentType(out charSet);
-                    if (!string.IsNullOrEmpty(res)) {
-                        ContentType = res;
+                    var contentType = line.ExtractWebContentType(out charSet);
+                    if (!string.IsNullOrEmpty(contentType)) {
+                        ContentType = contentType;
                     }
 
                     if (!string.IsNullOrEmpty(charSet)) {
@@ -267,11 +267,11 @@ namespace Daldevel.TcpSpy.Business
                     ContentLength = int.Parse(line.Substring(15));
                 }
                 else if (line.StartsWith("Connection:", StringComparison.InvariantCultureIgnoreCase)) {
-                    var res = line.Substring(11).Trim();
-                    if (string.Equals(res, "close", StringComparison.InvariantCultureIgnoreCase)) {
+                    var connection = line.Substring(11).Trim();
+                    if (string.Equals(connection, "close", StringComparison.InvariantCultureIgnoreCase)) {
                         Connection = HttpConnection.Close;
                     }
-                    else if (string.Equals(res, "keep-alive", StringComparison.InvariantCultureIgnoreCase)) {
+                    else if (string.Equals(connection, "keep-alive", StringComparison.InvariantCultureIgnoreCase)) {
                         Connection = HttpConnection.KeepAlive;
                     }
                 }
@@ -287,29 +287,28 @@ namespace Daldevel.TcpSpy.Business
 
         public static string ExtractHeader(byte[] aData)
         {
-            var lst = new List<byte[]>() { aData };
-            return ExtractHeader(lst);
+            return ExtractHeader(new List<byte[]>() { aData });
         }
 
         public static string ExtractHeader(List<byte[]> aData)
         {
-            var res = "";
+            var header = "";
             var datastr = Options.CurrentEncoding.GetString(aData.GetDataSize(0, 2048));
             var indexEoh = datastr.IndexOf("\r\n\r\n");
             // A blank line at index 0, or none at all, yields an empty header.
             if (indexEoh > 0) {
-                res = datastr.Substring(0, indexEoh) + "\r\n\r\n";
+                header = datastr.Substring(0, indexEoh) + "\r\n\r\n";
                 datastr = datastr.Substring(indexEoh + 4);
                 // An interim 100 Continue block after a request header, or before the final
                 // response header, makes one header with the block next to it.
-                if (datastr.StartsWith("HTTP/1.1 100 Continue") || res.StartsWith("HTTP/1.1 100 Continue")) {
+                if (datastr.StartsWith("HTTP/1.1 100 Continue") || header.StartsWith("HTTP/1.1 100 Continue")) {
                     indexEoh = datastr.IndexOf("\r\n\r\n");
                     if (indexEoh > 0) {
-                        res = res + datastr.Substring(0, indexEoh) + "\r\n\r\n";
+                        header = header + datastr.Substring(0, indexEoh) + "\r\n\r\n";
                     }
                 }
             }
-            return res;
+            return header;
         }
     }
 }

@@ -142,7 +142,7 @@ namespace Daldevel.TcpSpy.Business
                 ConnectionView[] result = new ConnectionView[this.fConnectionList.Count];
                 for (int i = 0; i < this.fConnectionList.Count; i++)
                 {
-                    result[i] = (ConnectionView)this.fConnectionList[i];
+                    result[i] = this.fConnectionList[i];
                     result[i].Analyse();
                 }
                 return result; 
@@ -198,11 +198,11 @@ namespace Daldevel.TcpSpy.Business
         /// The request and its method and address statistics are recorded together. Content
         /// statistics are added separately by the callers.
         /// </summary>
-        private void IncludeRequest(RequestConnectionView _RequestConnectionView)
+        private void IncludeRequest(RequestConnectionView aRequestConnectionView)
         {
-            this.Requests.Add(_RequestConnectionView);
-            IncludeConnectionViewInWebMethodRequestInfos(_RequestConnectionView);
-            IncludeConnectionViewInWebUrlInfos(_RequestConnectionView);
+            this.Requests.Add(aRequestConnectionView);
+            IncludeConnectionViewInWebMethodRequestInfos(aRequestConnectionView);
+            IncludeConnectionViewInWebUrlInfos(aRequestConnectionView);
         }
 
         [XmlIgnore()]
@@ -335,11 +335,11 @@ namespace Daldevel.TcpSpy.Business
             }            
         }
 
-        public ConnectionView FindConnectionView(Guid aSessionID)
+        public ConnectionView FindConnectionView(Guid aConnectionID)
         {
             for (int i = 0; i < Connections.Count; i++)
             {
-                if (Connections[i].ConnectionID == aSessionID)
+                if (Connections[i].ConnectionID == aConnectionID)
                     return Connections[i];
             }
             return null;
@@ -545,8 +545,8 @@ namespace Daldevel.TcpSpy.Business
                 }                
                 lRequestConnectionView = new RequestConnectionView();
                 lRequestConnectionView.ConnectionID = e.ConnectionID;
-                lRequestConnectionView.RequestID = System.Guid.NewGuid();
-                lRequestConnectionView.StartTime = System.DateTime.Now;
+                lRequestConnectionView.RequestID = Guid.NewGuid();
+                lRequestConnectionView.StartTime = DateTime.Now;
                 lRequestConnectionView.Source = lConnectionView.Source;                
                 lRequestConnectionView.Status = ConnectionStatus.Receiving;
                 lRequestConnectionView.KeepData = lConnectionView.KeepData;

@@ -294,32 +294,32 @@ namespace Daldevel.TcpSpy.Forms
 				}
                 // A null result means the session has no view for this connection; nothing is
                 // logged or refreshed.
-                ConnectionView _connectionView2 = Core.MonitoringSession.ConnectionClosed(e);
-                if (_connectionView2 == null)
+                ConnectionView _closedConnectionView = Core.MonitoringSession.ConnectionClosed(e);
+                if (_closedConnectionView == null)
 				{
 					return;
 				}
 				if (!_requestComplete)
 				{
-					ConnectionLogManager.LogConnectionClosed(_connectionView2);
+					ConnectionLogManager.LogConnectionClosed(_closedConnectionView);
 
 					// Balloons are raised only while the window is minimized; in the Pro edition
 					// that means hidden to the tray.
 					if (Core.Options.EnableTriggers && WindowState == FormWindowState.Minimized)
 					{
-						foreach (RequestConnectionView _connectionView in _connectionView2.Requests)
+						foreach (RequestConnectionView _request in _closedConnectionView.Requests)
 						{
 							// The method name is preferred over the URL; when neither is set the
 							// text gets no suffix.
 							String _reqInfo = "";
 
-							if (!String.IsNullOrEmpty(_connectionView.WebMethodName))
+							if (!String.IsNullOrEmpty(_request.WebMethodName))
 							{
-								_reqInfo = String.Format(" ({0})", _connectionView.WebMethodName);
+								_reqInfo = String.Format(" ({0})", _request.WebMethodName);
 							}
-							else if(!String.IsNullOrEmpty(_connectionView.WebUrl))
+							else if(!String.IsNullOrEmpty(_request.WebUrl))
 							{
-								_reqInfo = String.Format(" ({0})", _connectionView.WebUrl);
+								_reqInfo = String.Format(" ({0})", _request.WebUrl);
 							}
 							
 							// A threshold of zero or less disables that check. The checks are
@@ -327,30 +327,30 @@ namespace Daldevel.TcpSpy.Forms
 							// first, then received bytes, then duration. Example: SentDataTrigger
 							// 1000, BytesSent 1500 and a duration over its limit shows only "Sent
 							// 1500 bytes".
-							if (Core.Options.SentDataTrigger > 0 && _connectionView.BytesSent >= Core.Options.SentDataTrigger)
+							if (Core.Options.SentDataTrigger > 0 && _request.BytesSent >= Core.Options.SentDataTrigger)
 							{
 								notifyIcon.ShowBalloonTip(3000,
 									 Consts.DEFAULT_FORM_TITLE,
-									String.Format("Sent {0} bytes {1}", _connectionView.BytesSent, _reqInfo), ToolTipIcon.Warning);
+									String.Format("Sent {0} bytes {1}", _request.BytesSent, _reqInfo), ToolTipIcon.Warning);
 							}
-							else if (Core.Options.ReceivedDataTrigger > 0 && _connectionView.BytesReceived >= Core.Options.ReceivedDataTrigger)
+							else if (Core.Options.ReceivedDataTrigger > 0 && _request.BytesReceived >= Core.Options.ReceivedDataTrigger)
 							{
 								notifyIcon.ShowBalloonTip(3000,
 									 Consts.DEFAULT_FORM_TITLE,
-									 String.Format("Received {0} bytes {1}", _connectionView.BytesReceived, _reqInfo), ToolTipIcon.Warning);
+									 String.Format("Received {0} bytes {1}", _request.BytesReceived, _reqInfo), ToolTipIcon.Warning);
 							}
-							else if (Core.Options.DurationTrigger > 0 && _connectionView.Duration >= Core.Options.DurationTrigger)
+							else if (Core.Options.DurationTrigger > 0 && _request.Duration >= Core.Options.DurationTrigger)
 							{
 								notifyIcon.ShowBalloonTip(3000,
 									 Consts.DEFAULT_FORM_TITLE,
-									String.Format("Duration {0} ms {1}", _connectionView.Duration, _reqInfo), ToolTipIcon.Warning);
+									String.Format("Duration {0} ms {1}", _request.Duration, _reqInfo), ToolTipIcon.Warning);
 							}
 						}
 					}
 				}
                 // A full refresh is needed only when the closed connection is the one on display;
                 // otherwise only the counters change.
-                if (FreInspectors.CurrentConnectionView != null && FreInspectors.CurrentConnectionView.ConnectionID == _connectionView2.ConnectionID)
+                if (FreInspectors.CurrentConnectionView != null && FreInspectors.CurrentConnectionView.ConnectionID == _closedConnectionView.ConnectionID)
 				{
 					FreInspectors.RefreshAll();
 				}
@@ -1030,7 +1030,7 @@ namespace Daldevel.TcpSpy.Forms
 			mnuViewAllConnections.Checked = FreInspectors != null && FreInspectors.InspectorConnectionView == InspectorConnection.AllConnection;
 			mnuViewAllRequests.Checked = FreInspectors != null && FreInspectors.InspectorConnectionView == InspectorConnection.DetailledRequest;
 
-			// Start and Stop share Ctrl+S in the designer, so only the item that can act holds the
+			// Start and Stop take Ctrl+S in turn, so only the item that can act holds the
 			// shortcut at a time.
 			if (mnuStop.Enabled)
 			{

@@ -744,8 +744,7 @@ namespace Daldevel.TcpSpy.Frames
                 return null;
             }
             CurrentConnectionView.Analyse();
-            string tmpFileName = GuiHelper.SaveFile("data (*.dat)|*.dat|All files (*.*)|*.*", "");
-            return tmpFileName;
+            return GuiHelper.SaveFile("data (*.dat)|*.dat|All files (*.*)|*.*", "");
         }
 
         /// <summary>

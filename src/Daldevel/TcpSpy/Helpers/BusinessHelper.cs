@@ -122,20 +122,20 @@ namespace Daldevel.TcpSpy.Helpers
 
 					// Defaults to the first returned address; when several come back, an address
 					// whose text equals the requested host is preferred.
-					int ecoute = 0;
+					int lAddressIndex = 0;
 					if (destHost.AddressList.Length > 1)
 					{
 						for (int i = 0; i < destHost.AddressList.Length; i++)
 						{
 							if (destHost.AddressList[i].ToString() == host)
 							{
-								ecoute = i;
+								lAddressIndex = i;
 								break;
 							}
 						}
 					}
 
-					lIPAddress = destHost.AddressList[ecoute];
+					lIPAddress = destHost.AddressList[lAddressIndex];
 
 					fHostNames[aDestinationIP] = lIPAddress;
 				}
@@ -214,9 +214,7 @@ namespace Daldevel.TcpSpy.Helpers
 			string lHttpHeader = ExtractHttpHeader(aReceivedData);
 
 			lHttpHeader = lHttpHeader.Replace("\r\n", "\n");
-			string[] lPreparedHeaders = lHttpHeader.Split('\n');
-
-			return lPreparedHeaders;
+			return lHttpHeader.Split('\n');
 		}
 
 		#endregion
@@ -542,10 +540,10 @@ namespace Daldevel.TcpSpy.Helpers
 
 				try
 				{
-					byte[] lByteAreaRequest = Options.CurrentEncoding.GetBytes(aRequest);
+					byte[] lRequestBytes = Options.CurrentEncoding.GetBytes(aRequest);
 					byte[] lReadBytes = new byte[2048];
 
-					lSocket.Send(lByteAreaRequest, lByteAreaRequest.Length, SocketFlags.None);
+					lSocket.Send(lRequestBytes, lRequestBytes.Length, SocketFlags.None);
 
 					StringBuilder lBuilder = new StringBuilder();
 
@@ -672,8 +670,7 @@ namespace Daldevel.TcpSpy.Helpers
 				try
 				{
 					Uri lUrl = new Uri(lSoapActionValue);
-					string lAbsolutePath = lUrl.LocalPath;
-					lSoapActionValue = lAbsolutePath.TrimStart('/');
+					lSoapActionValue = lUrl.LocalPath.TrimStart('/');
 				}
 				catch
 				{

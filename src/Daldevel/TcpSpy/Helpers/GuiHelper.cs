@@ -555,15 +555,15 @@ namespace Daldevel.TcpSpy.Helpers
         {
             foreach (DataGridViewColumn item in aDataGridView.Columns)
             {
-                ToolStripMenuItem tmp = new ToolStripMenuItem(item.HeaderText);
+                ToolStripMenuItem tmpMenuItem = new ToolStripMenuItem(item.HeaderText);
                 // The handler is static and holds no state; everything it needs travels in the
                 // item's Tag.
-                tmp.Click += MenuColumnClick;
+                tmpMenuItem.Click += MenuColumnClick;
                 // Read after the columns have been loaded, so the initial check marks match
                 // whatever visibility the grid ended up with.
-                tmp.Checked = item.Visible;
-                tmp.Tag = item;
-                aToolStripMenuItem.DropDownItems.Add(tmp);
+                tmpMenuItem.Checked = item.Visible;
+                tmpMenuItem.Tag = item;
+                aToolStripMenuItem.DropDownItems.Add(tmpMenuItem);
             }
         }
 

@@ -153,7 +153,7 @@ namespace Daldevel.TcpSpy.Frames.Inspectors
             // Only KeepData.All leads to decoding; any other setting shows a notice instead.
             if (aConnectionView.KeepData != KeepData.All)
             {
-                this.txtSent.Text = "Data not available, check your options";
+                this.txtSent.Text = DATA_NOT_AVAILABLE;
                 this.lblRatio.Text = "";
                 return;
             }
