@@ -95,15 +95,15 @@ namespace Daldevel.TcpSpy
         }
 
         //CrashedReport
-        private static void OnThreadException(object sender, ThreadExceptionEventArgs t)
+        private static void OnThreadException(object sender, ThreadExceptionEventArgs e)
         {
             try
             {
                 // This known grid reentrancy error is ignored without showing anything to the
                 // user.
-                if (!(t.Exception is InvalidOperationException && t.Exception.Message.Contains("Operation is not valid because it results in a reentrant call to the SetCurrentCellAddressCore function.")))
+                if (!(e.Exception is InvalidOperationException && e.Exception.Message.Contains("Operation is not valid because it results in a reentrant call to the SetCurrentCellAddressCore function.")))
                 {
-                    FrmErrorDialog.ShowErrorDialog(t.Exception, FrmErrorDialog.DefaultText, FrmErrorDialog.DefaultTitle);
+                    FrmErrorDialog.ShowErrorDialog(e.Exception, FrmErrorDialog.DefaultText, FrmErrorDialog.DefaultTitle);
                 }
             }
             catch (Exception exception)

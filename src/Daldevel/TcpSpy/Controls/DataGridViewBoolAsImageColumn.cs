@@ -95,8 +95,7 @@ namespace Daldevel.TcpSpy.Controls
 
             if (value is bool)
             {
-                bool isSet = Convert.ToBoolean(value);
-                if (isSet)
+                if ((bool)value)
                 {
                     if (col.ImageTrue == null)
                         return value;

@@ -76,13 +76,13 @@ namespace Daldevel.TcpSpy.Forms
 
 		private void butOK_Click(object sender, System.EventArgs e)
 		{
-			string curDir = String.IsNullOrEmpty(this.txtOutputFileName.Text) ? "" : System.IO.Path.GetDirectoryName(this.txtOutputFileName.Text);
-			if(String.IsNullOrEmpty(this.txtOutputFileName.Text) || (!String.IsNullOrEmpty(curDir) && !System.IO.Directory.Exists(curDir)))
+			string lDirectory = String.IsNullOrEmpty(this.txtOutputFileName.Text) ? "" : System.IO.Path.GetDirectoryName(this.txtOutputFileName.Text);
+			if(String.IsNullOrEmpty(this.txtOutputFileName.Text) || (!String.IsNullOrEmpty(lDirectory) && !System.IO.Directory.Exists(lDirectory)))
 			{
                 GuiHelper.ShowValidationMessage("Invalid log filename directory!");
 			    return;
 			}
-			if(String.IsNullOrEmpty(curDir))
+			if(String.IsNullOrEmpty(lDirectory))
 			{
 				// A bare name such as "log.xml" is fixed to the current directory now, so it
 				// doesn't follow later directory changes.

@@ -848,10 +848,10 @@ namespace Daldevel.TcpSpy.Frames
         /// </summary>
         private void mnuResendRequest_Click(object sender, EventArgs e)
         {
-            string tmpSentHeaders = (CurrentConnectionView.ReceivedHeaders + Core.Options.CurrentEncoding.GetString(CurrentConnectionView.Received));
-            string tmpNewHeaders = BusinessHelper.ReSubmit(tmpSentHeaders);
+            string tmpRequest = (CurrentConnectionView.ReceivedHeaders + Core.Options.CurrentEncoding.GetString(CurrentConnectionView.Received));
+            string tmpResponse = BusinessHelper.ReSubmit(tmpRequest);
 
-            using (Forms.FrmRawData tmpFrmRawData = new Forms.FrmRawData(tmpSentHeaders, tmpNewHeaders))
+            using (Forms.FrmRawData tmpFrmRawData = new Forms.FrmRawData(tmpRequest, tmpResponse))
             {
                 tmpFrmRawData.ShowDialog();
             }
