@@ -67,12 +67,12 @@ namespace HttpSpy.Forms
 			caption.Text = label;
 			caption.Location = new Point(12, top + 3);
 			caption.AutoSize = true;
-			TextBox text = new TextBox();
-			text.Location = new Point(130, top);
-			text.Width = 218;
+			TextBox textBox = new TextBox();
+			textBox.Location = new Point(130, top);
+			textBox.Width = 218;
 			Controls.Add(caption);
-			Controls.Add(text);
-			return text;
+			Controls.Add(textBox);
+			return textBox;
 		}
 
 		private CheckBox AddCheckBox(string text, int left)

@@ -79,11 +79,11 @@ public class InternetExplorerProxy
   clone.m_Unknown1 = m_Unknown1;
   clone.m_Flags = m_Flags;
   clone.m_PlainProxy = (Hashtable)m_PlainProxy.Clone();
-  string[] tmp = new string[m_PlainBypass.Count];
-  m_PlainBypass.CopyTo(tmp, 0);
+  string[] bypass = new string[m_PlainBypass.Count];
+  m_PlainBypass.CopyTo(bypass, 0);
   // The bypass list is copied item by item so the clone does not share the collection.
   clone.m_PlainBypass.Clear();
-  clone.m_PlainBypass.AddRange(tmp);
+  clone.m_PlainBypass.AddRange(bypass);
   clone.m_ScriptProxy = m_ScriptProxy;
   clone.m_Unknown2 = m_Unknown2;
   clone.m_DetectProxy = m_DetectProxy;
@@ -286,7 +286,7 @@ public class InternetExplorerProxy
   rkey.Close();
 
   // notify our process and all others that proxy config has changed
-  bool noError = WinInet.InternetSetOption(0, WinInet.INTERNET_OPTION_SETTINGS_CHANGED, 0, 0);
+  WinInet.InternetSetOption(0, WinInet.INTERNET_OPTION_SETTINGS_CHANGED, 0, 0);
 
   return true;
  }
