@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Daldevel.TcpSpy.Helpers;
 
 namespace Daldevel.TcpSpy.Manager.Web
 {
@@ -138,11 +139,10 @@ namespace Daldevel.TcpSpy.Manager.Web
         /// </summary>
         internal static string HostName(HttpSnifferSession aSession)
         {
-            string lHost = aSession.Host;
-            int lColon = lHost.LastIndexOf(':');
-            if (lColon > lHost.LastIndexOf(']'))
-                lHost = lHost.Substring(0, lColon);
-            return lHost.Trim('[', ']');
+            string lHost;
+            int lPort = 0;
+            BusinessHelper.ExtractHostAndPort(aSession.Host, out lHost, ref lPort);
+            return lHost;
         }
 
         private static string SourceOf(HttpSnifferSession aSession)
@@ -196,10 +196,7 @@ namespace Daldevel.TcpSpy.Manager.Web
         {
             if (aSecond == null || aSecond.Length == 0)
                 return aFirst;
-            byte[] lResult = new byte[aFirst.Length + aSecond.Length];
-            Buffer.BlockCopy(aFirst, 0, lResult, 0, aFirst.Length);
-            Buffer.BlockCopy(aSecond, 0, lResult, aFirst.Length, aSecond.Length);
-            return lResult;
+            return BusinessHelper.ConcatByteArray(aFirst, aSecond);
         }
 
         /// <summary>
